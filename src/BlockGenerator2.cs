@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class BlockGenerator2 : MonoBehaviour
+{
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

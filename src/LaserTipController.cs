@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds a serialized reference to a laserController that no shown method reads.
+/// </summary>
+public class LaserTipController : MonoBehaviour
+{
+    [SerializeField]
+    private laserController ctr;
+    void Start()
+    {
+    }
+}
