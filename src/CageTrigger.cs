@@ -8,9 +8,6 @@ public class CageTrigger : MonoBehaviour
     Rigidbody2D bird;
     Transform mainGame;
     PolygonCollider2D pc;
-    /// <summary>
-    /// bc is never assigned in the code shown, so DeactiveCollider would fail on it.
-    /// </summary>
     BoxCollider2D bc;
     [SerializeField]
     AudioClip breakSFX;
@@ -22,6 +19,7 @@ public class CageTrigger : MonoBehaviour
     {
         bird = transform.GetChild(0).GetComponent<Rigidbody2D>();
         pc = GetComponent<PolygonCollider2D>();
+        bc = GetComponent<BoxCollider2D>();
     }
 
     public void Break()

@@ -272,7 +272,7 @@ public class MenuController : MonoBehaviour {
 
     public void CallEagle()
     {
-        SFXPlayer.Instance.PlaySFX(eagleAppearSFX);
+        SFXPlayer.Instance.PlaySFX(eagleAppearSFX, 1);
 
         eagle.SetActive(true);
         PlayerPrefs.SetInt("EagleAppear", 0);

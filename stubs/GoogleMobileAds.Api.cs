@@ -1,0 +1,89 @@
+// Stand-in for AdMob (GoogleMobileAds.Api): a banner loads and keeps a shown/hidden flag; an interstitial loads and closes when shown.
+using System;
+
+namespace GoogleMobileAds.Api
+{
+	public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+
+	public class AdSize
+	{
+		public static readonly AdSize SmartBanner = new AdSize();
+	}
+
+	public class AdRequest
+	{
+		public class Builder
+		{
+			public AdRequest Build() { return new AdRequest(); }
+		}
+	}
+
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+		public string Message;
+	}
+
+	public class BannerView
+	{
+		// The last banner made, for a run or a test to look at.
+		public static BannerView Last { get; private set; }
+
+		public string AdUnitId { get; private set; }
+		public bool IsLoaded { get; private set; }
+		public bool IsShown { get; private set; }
+
+		public event EventHandler<EventArgs> OnAdLoaded;
+		public event EventHandler<EventArgs> OnAdOpening;
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+		public BannerView(string adUnitId, AdSize size, AdPosition position)
+		{
+			AdUnitId = adUnitId;
+			Last = this;
+		}
+
+		public void LoadAd(AdRequest request)
+		{
+			IsLoaded = true;
+			if (OnAdLoaded != null)
+				OnAdLoaded(this, EventArgs.Empty);
+		}
+
+		public void Show() { IsShown = true; }
+		public void Hide() { IsShown = false; }
+	}
+
+	public class InterstitialAd
+	{
+		// How many interstitials were shown in this run.
+		public static int ShownCount { get; set; }
+
+		bool loaded;
+
+		public event EventHandler<EventArgs> OnAdLoaded;
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdClosed;
+
+		public InterstitialAd(string adUnitId) { }
+
+		public void LoadAd(AdRequest request)
+		{
+			loaded = true;
+			if (OnAdLoaded != null)
+				OnAdLoaded(this, EventArgs.Empty);
+		}
+
+		public bool IsLoaded() { return loaded; }
+
+		public void Show()
+		{
+			if (!loaded)
+				return;
+			loaded = false;
+			ShownCount++;
+			UnityEngine.Debug.Log("ADMOB INTERSTITIAL SHOWN");
+			if (OnAdClosed != null)
+				OnAdClosed(this, EventArgs.Empty);
+		}
+	}
+}

@@ -1,0 +1,1492 @@
+// Stand-in for the Unity engine core (namespace UnityEngine): objects, GameObject, components, Transform, MonoBehaviour
+// messages and coroutines, Time, Input, Screen, PlayerPrefs, Application, Debug, Camera, WWW, attributes; plus EngineHost.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// The engine's own part, driven by play/ and tests (not Unity API).
+    /// RegisterScene(name, build): build() creates the scene's objects; Awake/OnEnable of what it adds are deferred until
+    ///   it returns, then run for active objects in creation order; Start runs before each object's first Update.
+    /// LoadScene(name): load now (SceneManager.LoadScene/LoadSceneAsync called inside a frame load at the frame's end);
+    ///   a load destroys every object not marked DontDestroyOnLoad. ActiveScene: the loaded scene's name.
+    /// Frame(): one frame of 1/60 s: Starts, fixed steps of 0.02 s (FixedUpdate, Physics2D.Simulate, WaitForFixedUpdate),
+    ///   Starts, Update, coroutines, Invoke timers, LateUpdate, WaitForEndOfFrame, destroys, scene loads.
+    /// Run(seconds): frames for that long. Reset(): destroy everything (DontDestroyOnLoad too, no messages), clear
+    ///   PlayerPrefs and its file, time, timeScale 1, input, pending loads, Output, Errors; registered scenes are kept.
+    /// Input for the next Frame(): SetMouse(down, pos) (Fire1 / mouse 0 / one touch; edges found per frame),
+    ///   PressKey(KeyCode or name) for one frame. SetScreen(w, h).
+    /// Pause(bool): OnApplicationPause to every active object's scripts (pausing saves PlayerPrefs). Quit(): OnApplicationQuit
+    ///   to all and PlayerPrefs.Save(); QuitRequested is set by Application.Quit.
+    /// PlayerPrefs.Load(path) reads a prefs file and makes PlayerPrefs.Save() write there; Prefs lists the saved values.
+    /// Output: every Debug.Log / OpenURL line printed; Errors: every exception caught from a script.
+    /// </summary>
+    public static class EngineHost
+    {
+        public const float FrameTime = 1f / 60f;
+        public static readonly List<string> Output = new List<string>();
+        public static readonly List<string> Errors = new List<string>();
+        public static bool QuitRequested { get; internal set; }
+        public static string ActiveScene { get; private set; } = "";
+        public static IEnumerable<string> Scenes => sceneOrder;
+
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
+        internal static readonly List<(Object obj, double at)> timedDestroys = new List<(Object, double)>();
+        internal static readonly List<Object> pendingDestroys = new List<Object>();
+        internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
+        static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        static readonly List<string> sceneOrder = new List<string>();
+        static string pendingLoad;
+        internal static bool deferring, inFrame, loading;
+        static bool quitSent;
+
+        public static void RegisterScene(string name, Action build)
+        {
+            if (!scenes.ContainsKey(name)) sceneOrder.Add(name);
+            scenes[name] = build;
+        }
+
+        public static int SceneIndex(string name) => sceneOrder.IndexOf(name);
+        public static string SceneName(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
+
+        public static void LoadScene(string name) => RequestLoad(name, false);
+
+        internal static void DoLoad(string name, bool additive)
+        {
+            if (!scenes.TryGetValue(name, out var build))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            loading = true;
+            try
+            {
+                FlushDestroys();
+                if (!additive)
+                {
+                    foreach (var g in objects.ToArray())
+                        if (!g.destroyed && g.transform.parentT == null && g.sceneName != GameObject.DontDestroyScene)
+                            DestroyNow(g, true);
+                    objects.RemoveAll(g => g.destroyed);
+                }
+                ActiveScene = name;
+                Time.levelLoad = Time.t;
+                deferring = true;
+                try { build(); }
+                finally { deferring = false; }
+                foreach (var g in objects.ToArray())
+                    if (!g.destroyed && g.activeInHierarchy) Activate(g);
+            }
+            finally { loading = false; }
+        }
+
+        public static void Frame()
+        {
+            inFrame = true;
+            try
+            {
+                Time.frames++;
+                Time.udt = FrameTime;
+                Time.dt = FrameTime * Time.timeScale;
+                Time.t += Time.dt;
+                Time.ut += FrameTime;
+                Input.BeginFrame();
+                RunStarts();
+                while (Time.ft + Time.fixedDeltaTime <= Time.t + 1e-9)
+                {
+                    Time.ft += Time.fixedDeltaTime;
+                    Time.inFixed = true;
+                    try
+                    {
+                        SendAll("FixedUpdate");
+                        try { Physics2D.Simulate(Time.fixedDeltaTime); }
+                        catch (Exception e) { Report("Physics2D.Simulate", e); }
+                        RunCoroutines(Wait.FixedUpdate);
+                    }
+                    finally { Time.inFixed = false; }
+                }
+                RunStarts();
+                SendAll("Update");
+                RunCoroutines(Wait.Frame);
+                RunInvokes();
+                SendAll("LateUpdate");
+                RunCoroutines(Wait.EndOfFrame);
+                for (int i = timedDestroys.Count - 1; i >= 0; i--)
+                    if (timedDestroys[i].at <= Time.t) { pendingDestroys.Add(timedDestroys[i].obj); timedDestroys.RemoveAt(i); }
+                FlushDestroys();
+                Input.EndFrame();
+            }
+            finally { inFrame = false; }
+            if (QuitRequested && !quitSent) Quit();
+            if (pendingLoad != null)
+            {
+                string s = pendingLoad;
+                pendingLoad = null;
+                DoLoad(s, false);
+            }
+            else
+            {
+                foreach (var op in asyncLoads) if (op.progress < 0.9f) op.progress = 0.9f;
+                if (asyncLoads.Count > 0 && asyncLoads[0].allowSceneActivation)
+                {
+                    var op = asyncLoads[0];
+                    asyncLoads.RemoveAt(0);
+                    DoLoad(op.scene, op.additive);
+                    op.progress = 1f;
+                    op.isDone = true;
+                }
+            }
+        }
+
+        public static void Run(float seconds)
+        {
+            int n = (int)Math.Round(seconds / FrameTime);
+            for (int i = 0; i < n; i++) Frame();
+        }
+
+        public static void Reset()
+        {
+            foreach (var g in objects.ToArray()) DestroyNow(g, false);
+            objects.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            timedDestroys.Clear();
+            pendingDestroys.Clear();
+            asyncLoads.Clear();
+            pendingLoad = null;
+            ActiveScene = "";
+            PlayerPrefs.Clear();
+            Time.ResetClock();
+            Input.Clear();
+            Screen.width = 720; Screen.height = 1280;
+            Screen.currentResolution = new Resolution { width = 720, height = 1280, refreshRate = 60 };
+            QuitRequested = false;
+            quitSent = false;
+            Output.Clear();
+            Errors.Clear();
+            deferring = inFrame = loading = false;
+        }
+
+        public static void SetMouse(bool down, Vector3 position)
+        {
+            Input.mouseDown = down;
+            Input.mousePos = position;
+        }
+
+        public static void PressKey(KeyCode key) => Input.pendingKeys.Add(key);
+        public static void PressKey(string name) => PressKey(Input.ParseKey(name));
+
+        public static void SetScreen(int width, int height)
+        {
+            Screen.width = width; Screen.height = height;
+            Screen.currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
+        }
+
+        public static void Pause(bool paused)
+        {
+            foreach (var g in objects.ToArray())
+                if (!g.destroyed && g.activeInHierarchy)
+                    foreach (var c in g.components.ToArray())
+                        if (c is MonoBehaviour) Call(c, "OnApplicationPause", paused);
+            if (paused) PlayerPrefs.Save();
+        }
+
+        public static void Quit()
+        {
+            quitSent = true;
+            foreach (var g in objects.ToArray())
+                if (!g.destroyed && g.activeInHierarchy)
+                    foreach (var c in g.components.ToArray())
+                        if (c is MonoBehaviour) Call(c, "OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
+        public static SortedDictionary<string, object> Prefs => new SortedDictionary<string, object>(PlayerPrefs.values, StringComparer.Ordinal);
+
+        // ---- internals ----
+
+        internal static void Print(string line)
+        {
+            Output.Add(line);
+            Console.WriteLine(line);
+        }
+
+        internal static void Report(string where, Exception e)
+        {
+            if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
+            string s = e.GetType().Name + ": " + e.Message + " (in " + where + ")\n" + e.StackTrace;
+            Errors.Add(s);
+            Console.WriteLine(s);
+        }
+
+        static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+
+        internal static MethodInfo FindMethod(Type type, string name, int argc)
+        {
+            var key = (type, name, argc);
+            if (methodCache.TryGetValue(key, out var m)) return m;
+            m = null;
+            for (var t = type; t != null && m == null; t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argc && !x.IsGenericMethodDefinition);
+            methodCache[key] = m;
+            return m;
+        }
+
+        // Calls a message by name if the component has it; an IEnumerator result is started as a coroutine.
+        internal static bool Call(Component c, string name, params object[] args)
+        {
+            var m = FindMethod(c.GetType(), name, args.Length);
+            if (m == null) return false;
+            Invoke(c, m, args);
+            return true;
+        }
+
+        internal static object Invoke(Component c, MethodInfo m, object[] args)
+        {
+            object r = null;
+            try { r = m.Invoke(c, args); }
+            catch (Exception e) { Report(c.GetType().Name + "." + m.Name, e); return null; }
+            if (r is IEnumerator ie && c is MonoBehaviour mb && !mb.destroyed && mb.gameObject.activeInHierarchy) mb.StartCoroutine(ie);
+            return r;
+        }
+
+        internal static void Activate(GameObject g)
+        {
+            foreach (var c in g.components.ToArray())
+            {
+                if (c.destroyed || g.destroyed || !g.activeInHierarchy) return;
+                if (!c.awoken)
+                {
+                    c.awoken = true;
+                    Call(c, "Awake");
+                }
+                if (!c.destroyed && g.activeInHierarchy && c.IsEnabled && !c.enableCalled)
+                {
+                    c.enableCalled = true;
+                    Call(c, "OnEnable");
+                }
+            }
+        }
+
+        internal static void Deactivate(GameObject g)
+        {
+            foreach (var c in g.components.ToArray())
+            {
+                if (c.enableCalled)
+                {
+                    c.enableCalled = false;
+                    Call(c, "OnDisable");
+                }
+                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
+            }
+        }
+
+        // Runs OnEnable/OnDisable (and Awake) for objects whose activeInHierarchy changed.
+        internal static void ActiveChanged(List<GameObject> before, GameObject root)
+        {
+            if (deferring) return;
+            foreach (var g in before)
+                if (!g.destroyed && !g.activeInHierarchy) Deactivate(g);
+            foreach (var g in root.Subtree())
+                if (!g.destroyed && g.activeInHierarchy && !before.Contains(g)) Activate(g);
+        }
+
+        internal static void AfterAdd(Component c)
+        {
+            if (deferring || !c.gameObject.activeInHierarchy) return;
+            c.awoken = true;
+            Call(c, "Awake");
+            if (!c.destroyed && c.gameObject.activeInHierarchy && c.IsEnabled && !c.enableCalled)
+            {
+                c.enableCalled = true;
+                Call(c, "OnEnable");
+            }
+        }
+
+        static void RunStarts()
+        {
+            for (int pass = 0; pass < 10; pass++)
+            {
+                bool any = false;
+                foreach (var g in objects.ToArray())
+                {
+                    if (g.destroyed) continue;
+                    foreach (var c in g.components.ToArray())
+                    {
+                        if (c.started || !c.awoken || c.destroyed || !c.IsEnabled || !g.activeInHierarchy) continue;
+                        c.started = true;
+                        any = true;
+                        Call(c, "Start");
+                    }
+                }
+                if (!any) return;
+            }
+        }
+
+        static void SendAll(string message)
+        {
+            foreach (var g in objects.ToArray())
+            {
+                if (g.destroyed) continue;
+                foreach (var c in g.components.ToArray())
+                {
+                    if (!c.started || c.destroyed || !c.IsEnabled || !g.activeInHierarchy) continue;
+                    var m = FindMethod(c.GetType(), message, 0);
+                    if (m != null) Invoke(c, m, Array.Empty<object>());
+                }
+            }
+        }
+
+        internal enum Wait { Frame, FixedUpdate, EndOfFrame }
+
+        static void RunCoroutines(Wait phase)
+        {
+            foreach (var co in coroutines.ToArray())
+            {
+                if (co.done) continue;
+                if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
+                bool ready;
+                switch (co.wait)
+                {
+                    case Wait.FixedUpdate: ready = phase == Wait.FixedUpdate; break;
+                    case Wait.EndOfFrame: ready = phase == Wait.EndOfFrame; break;
+                    default:
+                        ready = phase == Wait.Frame && Time.frames > co.yieldFrame;
+                        if (ready && co.until >= 0) ready = Time.t >= co.until - 1e-7;
+                        if (ready && co.waitFor != null) ready = co.waitFor.done;
+                        if (ready && co.async != null) ready = co.async.isDone;
+                        break;
+                }
+                if (ready) Step(co);
+            }
+            coroutines.RemoveAll(c => c.done);
+        }
+
+        internal static void Step(Coroutine co)
+        {
+            co.until = -1; co.waitFor = null; co.async = null; co.wait = Wait.Frame;
+            while (!co.done)
+            {
+                if (co.stack.Count == 0) { co.done = true; return; }
+                var top = co.stack.Peek();
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Report("coroutine of " + co.owner.GetType().Name, e); co.done = true; return; }
+                if (co.done) return;
+                if (!more) { co.stack.Pop(); continue; }
+                object y = top.Current;
+                co.yieldFrame = Time.frames;
+                switch (y)
+                {
+                    case IEnumerator nested: co.stack.Push(nested); continue;
+                    case WaitForSeconds w: co.until = Time.t + w.seconds; return;
+                    case WaitForEndOfFrame _: co.wait = Wait.EndOfFrame; return;
+                    case WaitForFixedUpdate _: co.wait = Wait.FixedUpdate; return;
+                    case Coroutine c: co.waitFor = c; return;
+                    case AsyncOperation a: co.async = a; return;
+                    default: return;
+                }
+            }
+        }
+
+        static void RunInvokes()
+        {
+            foreach (var e in invokes.ToArray())
+            {
+                if (e.cancelled) continue;
+                if (e.owner.destroyed) { e.cancelled = true; continue; }
+                if (Time.t < e.at - 1e-7 || e.lastFrame == Time.frames) continue;
+                e.lastFrame = Time.frames;
+                if (e.rate < 0) e.cancelled = true;
+                else e.at += Math.Max(e.rate, 0);
+                var m = FindMethod(e.owner.GetType(), e.method, 0);
+                if (m == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
+                else Invoke(e.owner, m, Array.Empty<object>());
+            }
+            invokes.RemoveAll(x => x.cancelled);
+        }
+
+        internal static void Destroy(Object o, float t)
+        {
+            if (o is null || o.destroyed) return;
+            if (t > 0) timedDestroys.Add((o, Time.t + t));
+            else if (inFrame || loading) { if (!pendingDestroys.Contains(o)) pendingDestroys.Add(o); }
+            else DestroyNow(o, true);
+        }
+
+        static void FlushDestroys()
+        {
+            while (pendingDestroys.Count > 0)
+            {
+                var list = pendingDestroys.ToArray();
+                pendingDestroys.Clear();
+                foreach (var o in list) DestroyNow(o, true);
+            }
+            objects.RemoveAll(g => g.destroyed);
+        }
+
+        internal static void DestroyNow(Object o, bool messages)
+        {
+            if (o is null || o.destroyed) return;
+            if (o is GameObject g)
+            {
+                var sub = g.Subtree();
+                if (messages)
+                {
+                    foreach (var x in sub) if (x.activeInHierarchy) Deactivate(x);
+                    foreach (var x in sub)
+                        foreach (var c in x.components.ToArray())
+                            if (c.awoken && !c.destroyed) Call(c, "OnDestroy");
+                }
+                g.transform.parentT?.children.Remove(g.transform);
+                g.transform.parentT = null;
+                foreach (var x in sub)
+                {
+                    x.destroyed = true;
+                    foreach (var c in x.components) { c.destroyed = true; Unhook(c); }
+                }
+                if (!inFrame && !loading) objects.RemoveAll(x => x.destroyed);
+            }
+            else if (o is Transform)
+                Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
+            else if (o is Component c)
+            {
+                if (messages && c.enableCalled) { c.enableCalled = false; Call(c, "OnDisable"); }
+                if (messages && c.awoken) Call(c, "OnDestroy");
+                c.destroyed = true;
+                c.gameObject.components.Remove(c);
+                Unhook(c);
+            }
+            else o.destroyed = true;
+        }
+
+        static void Unhook(Component c)
+        {
+            if (!(c is MonoBehaviour)) return;
+            foreach (var co in coroutines) if (co.owner == (object)c) co.done = true;
+            foreach (var e in invokes) if (e.owner == (object)c) e.cancelled = true;
+        }
+
+        internal static void RequestLoad(string name, bool additive)
+        {
+            if (inFrame || loading) pendingLoad = name;
+            else DoLoad(name, additive);
+        }
+    }
+
+    internal class InvokeEntry
+    {
+        public MonoBehaviour owner;
+        public string method;
+        public double at;
+        public float rate = -1;
+        public int lastFrame = -1;
+        public bool cancelled;
+    }
+
+    public class Object
+    {
+        static int nextId;
+        internal int id = ++nextId;
+        internal bool destroyed;
+        string objName = "";
+
+        public virtual string name { get => objName; set => objName = value; }
+        public int GetInstanceID() => id;
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+        public override int GetHashCode() => id;
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
+
+        static bool IsNull(Object o) => o is null || o.destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        public static void Destroy(Object obj) => EngineHost.Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) => EngineHost.Destroy(obj, t);
+        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj, true);
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var g = target as GameObject ?? (target as Component)?.gameObject;
+            if (g != null) g.transform.root.gameObject.sceneName = GameObject.DontDestroyScene;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, default, default, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, default, default, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
+            (T)Clone(original, parent, worldPositionStays, default, default, false);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)Clone(original, null, false, position, rotation, true);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+            (T)Clone(original, parent, false, position, rotation, true);
+        public static Object Instantiate(Object original) => Clone(original, null, false, default, default, false);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation, true);
+
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
+        public static Object FindObjectOfType(Type type) => Find(type).FirstOrDefault();
+        public static Object[] FindObjectsOfType(Type type) => Find(type).ToArray();
+
+        static IEnumerable<Object> Find(Type type)
+        {
+            foreach (var g in EngineHost.objects.ToArray())
+            {
+                if (g.destroyed || !g.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(g)) yield return g;
+                foreach (var c in g.components.ToArray())
+                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+            }
+        }
+
+        // ---- Instantiate: copies the object, its children and its components' fields; references into the copy are remapped ----
+
+        static Object Clone(Object original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool place)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
+            if (src == null)
+            {
+                var o = (Object)original.MemberwiseClone();
+                o.id = ++nextId;
+                o.destroyed = false;
+                o.name = original.name + "(Clone)";
+                return o;
+            }
+            var map = new Dictionary<Object, Object>();
+            var pairs = new List<(Component, Component)>();
+            var copy = CopyTree(src, map, pairs);
+            copy.name = src.name + "(Clone)";
+            foreach (var (a, b) in pairs) CopyFields(a, b, map);
+            var t = copy.transform;
+            if (src.transform.parentT != null && (parent == null || worldStays))
+            {
+                t.position = src.transform.position;
+                t.rotation = src.transform.rotation;
+                t.localScale = src.transform.lossyScale;
+            }
+            if (parent != null) t.SetParentRaw(parent, worldStays);
+            if (place) { t.position = pos; t.rotation = rot; }
+            if (!EngineHost.deferring)
+                foreach (var g in copy.Subtree())
+                    if (!g.destroyed && g.activeInHierarchy) EngineHost.Activate(g);
+            return original is GameObject ? copy : map[original];
+        }
+
+        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
+        {
+            var g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            g.activeSelfFlag = src.activeSelfFlag;
+            if (src.transform is RectTransform) g.ReplaceTransform(new RectTransform());
+            map[src] = g;
+            map[src.transform] = g.transform;
+            pairs.Add((src.transform, g.transform));
+            foreach (var c in src.components)
+            {
+                if (c is Transform || c.destroyed) continue;
+                var n = (Component)Activator.CreateInstance(c.GetType(), true);
+                n.go = g;
+                g.components.Add(n);
+                map[c] = n;
+                pairs.Add((c, n));
+            }
+            foreach (var child in src.transform.children)
+            {
+                var cg = CopyTree(child.gameObject, map, pairs);
+                cg.transform.parentT = g.transform;
+                g.transform.children.Add(cg.transform);
+            }
+            return g;
+        }
+
+        static readonly Type[] baseTypes = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
+
+        static void CopyFields(Component a, Component b, Dictionary<Object, Object> map)
+        {
+            if (a is Behaviour ba) ((Behaviour)b).en = ba.en;
+            bool engine = a.GetType().Assembly == typeof(Object).Assembly;
+            for (var t = a.GetType(); t != null && Array.IndexOf(baseTypes, t) < 0; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (t == typeof(Transform) && f.Name == "children") continue;
+                    if (t == typeof(Transform) && f.Name == "parentT") continue;
+                    if (!engine)
+                    {
+                        bool serialized = (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), true);
+                        if (!serialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    }
+                    f.SetValue(b, CopyValue(f.GetValue(a), map));
+                }
+            }
+        }
+
+        static object CopyValue(object v, Dictionary<Object, Object> map)
+        {
+            switch (v)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out var m) ? m : o;
+                case Array arr when arr.Rank == 1:
+                    var na = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
+                    for (int i = 0; i < arr.Length; i++) na.SetValue(CopyValue(arr.GetValue(i), map), i);
+                    return na;
+                case IList list when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var nl = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var x in list) nl.Add(CopyValue(x, map));
+                    return nl;
+                default: return v;
+            }
+        }
+    }
+
+    public class GameObject : Object
+    {
+        internal const string DontDestroyScene = "DontDestroyOnLoad";
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal string sceneName;
+        Transform tf;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name)
+        {
+            this.name = name;
+            tf = new Transform { go = this };
+            components.Add(tf);
+            sceneName = EngineHost.ActiveScene;
+            EngineHost.objects.Add(this);
+        }
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform => tf;
+        public GameObject gameObject => this;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool activeSelf => activeSelfFlag;
+        public bool activeInHierarchy => !destroyed && activeSelfFlag && (tf.parentT == null || tf.parentT.gameObject.activeInHierarchy);
+        public bool active { get => activeInHierarchy; set => SetActive(value); }
+        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.sceneName);
+        public bool CompareTag(string t) => tag == t;
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfFlag == value || destroyed) return;
+            var before = Subtree().Where(g => g.activeInHierarchy).ToList();
+            activeSelfFlag = value;
+            EngineHost.ActiveChanged(before, this);
+        }
+
+        internal List<GameObject> Subtree()
+        {
+            var list = new List<GameObject>();
+            void Walk(GameObject g) { list.Add(g); foreach (var c in g.tf.children.ToArray()) Walk(c.gameObject); }
+            Walk(this);
+            return list;
+        }
+
+        internal void ReplaceTransform(Transform n)
+        {
+            var old = tf;
+            n.go = this;
+            n.lpos = old.lpos; n.lrot = old.lrot; n.lscale = old.lscale; n.eulerHint = old.eulerHint;
+            n.parentT = old.parentT;
+            if (old.parentT != null) old.parentT.children[old.parentT.children.IndexOf(old)] = n;
+            n.children.AddRange(old.children);
+            foreach (var c in n.children) c.parentT = n;
+            components[components.IndexOf(old)] = n;
+            old.destroyed = true;
+            tf = n;
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            if (type == typeof(Transform)) return tf;
+            if (type == typeof(RectTransform))
+            {
+                if (!(tf is RectTransform)) ReplaceTransform(new RectTransform());
+                return tf;
+            }
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (need != null && GetComponent(need) == null) AddComponent(need);
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.go = this;
+            components.Add(c);
+            EngineHost.AfterAdd(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type)
+        {
+            if (destroyed) return null;
+            foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) =>
+            Subtree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+        public T GetComponentInParent<T>()
+        {
+            for (var t = tf; t != null; t = t.parentT)
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) is T c) return c;
+            return default;
+        }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = tf; t != null; t = t.parentT)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!activeInHierarchy) return;
+            bool got = false;
+            foreach (var c in components.ToArray())
+            {
+                if (c.destroyed) continue;
+                var m1 = EngineHost.FindMethod(c.GetType(), methodName, 1);
+                var m0 = EngineHost.FindMethod(c.GetType(), methodName, 0);
+                if (m1 != null && (value != null || m0 == null)) { EngineHost.Invoke(c, m1, new[] { value }); got = true; }
+                else if (m0 != null) { EngineHost.Invoke(c, m0, Array.Empty<object>()); got = true; }
+            }
+            if (!got && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (var g in EngineHost.objects.ToArray())
+                if (!g.destroyed && g.activeInHierarchy && g.name == name) return g;
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum Space { World, Self }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken, started, enableCalled;
+        internal virtual bool IsEnabled => true;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
+        public string tag { get => go.tag; set => go.tag = value; }
+        public bool CompareTag(string t) => go.tag == t;
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public Component GetComponent(string type) => go.GetComponent(type);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
+        public void SendMessage(string methodName) => go.SendMessage(methodName);
+        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool en = true;
+        internal override bool IsEnabled => en;
+        public bool isActiveAndEnabled => en && go != null && go.activeInHierarchy;
+        public bool enabled
+        {
+            get => en;
+            set
+            {
+                if (en == value) return;
+                en = value;
+                if (go == null || destroyed || EngineHost.deferring) return;
+                if (value)
+                {
+                    if (go.activeInHierarchy && awoken && !enableCalled) { enableCalled = true; EngineHost.Call(this, "OnEnable"); }
+                }
+                else if (enableCalled) { enableCalled = false; EngineHost.Call(this, "OnDisable"); }
+            }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public static void print(object message) => Debug.Log(message);
+
+        public Coroutine StartCoroutine(IEnumerator routine) => StartRoutine(routine, null);
+
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = EngineHost.FindMethod(GetType(), methodName, 1);
+            if (m == null || value == null) m = EngineHost.FindMethod(GetType(), methodName, 0) ?? m;
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            var args = m.GetParameters().Length == 1 ? new[] { value } : Array.Empty<object>();
+            IEnumerator e;
+            try { e = m.Invoke(this, args) as IEnumerator; }
+            catch (Exception ex) { EngineHost.Report(GetType().Name + "." + methodName, ex); return null; }
+            return e == null ? null : StartRoutine(e, methodName);
+        }
+
+        Coroutine StartRoutine(IEnumerator routine, string methodName)
+        {
+            if (routine == null) return null;
+            if (destroyed || !gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            var co = new Coroutine { owner = this, routine = routine, methodName = methodName };
+            co.stack.Push(routine);
+            EngineHost.coroutines.Add(co);
+            EngineHost.Step(co);
+            return co;
+        }
+
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (var co in EngineHost.coroutines) if (co.owner == (object)this && co.routine == routine) co.done = true;
+        }
+        public void StopCoroutine(string methodName)
+        {
+            foreach (var co in EngineHost.coroutines) if (co.owner == (object)this && co.methodName == methodName) co.done = true;
+        }
+        public void StopAllCoroutines()
+        {
+            foreach (var co in EngineHost.coroutines) if (co.owner == (object)this) co.done = true;
+        }
+
+        public void Invoke(string methodName, float time) =>
+            EngineHost.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.t + time });
+        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
+            EngineHost.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.t + time, rate = repeatRate });
+        public void CancelInvoke()
+        {
+            foreach (var e in EngineHost.invokes) if (e.owner == (object)this) e.cancelled = true;
+        }
+        public void CancelInvoke(string methodName)
+        {
+            foreach (var e in EngineHost.invokes) if (e.owner == (object)this && e.method == methodName) e.cancelled = true;
+        }
+        public bool IsInvoking() => EngineHost.invokes.Any(e => e.owner == (object)this && !e.cancelled);
+        public bool IsInvoking(string methodName) => EngineHost.invokes.Any(e => e.owner == (object)this && !e.cancelled && e.method == methodName);
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentT;
+        internal readonly List<Transform> children = new List<Transform>();
+        internal Vector3 lpos;
+        internal Quaternion lrot = new Quaternion(0, 0, 0, 1);
+        internal Vector3 lscale = new Vector3(1, 1, 1);
+        internal Vector3? eulerHint;
+
+        public Vector3 localPosition { get => lpos; set => lpos = value; }
+        public Quaternion localRotation { get => lrot; set { lrot = value; eulerHint = null; } }
+        public Vector3 localEulerAngles
+        {
+            get => eulerHint is Vector3 e ? new Vector3(Wrap(e.x), Wrap(e.y), Wrap(e.z)) : lrot.eulerAngles;
+            set { eulerHint = value; lrot = Quaternion.Euler(value); }
+        }
+        public Vector3 localScale { get => lscale; set => lscale = value; }
+
+        public Vector3 position
+        {
+            get => parentT == null ? lpos : parentT.TransformPoint(lpos);
+            set => lpos = parentT == null ? value : parentT.InverseTransformPoint(value);
+        }
+        public Quaternion rotation
+        {
+            get => parentT == null ? lrot : parentT.rotation * lrot;
+            set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
+        }
+        public Vector3 eulerAngles
+        {
+            get => parentT == null ? localEulerAngles : rotation.eulerAngles;
+            set { if (parentT == null) localEulerAngles = value; else rotation = Quaternion.Euler(value); }
+        }
+        public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
+        public Vector3 right { get => rotation * new Vector3(1, 0, 0); set => rotation = FromTo(new Vector3(1, 0, 0), value); }
+        public Vector3 up { get => rotation * new Vector3(0, 1, 0); set => rotation = FromTo(new Vector3(0, 1, 0), value); }
+        public Vector3 forward => rotation * new Vector3(0, 0, 1);
+
+        static Quaternion FromTo(Vector3 from, Vector3 to)
+        {
+            float a = (float)(Math.Atan2(to.y, to.x) - Math.Atan2(from.y, from.x)) * 57.29578f;
+            return Quaternion.Euler(0, 0, a);
+        }
+
+        static float Wrap(float a) { a %= 360f; if (a < 0) a += 360f; return a; }
+        static float Div(float a, float b) => b == 0 ? 0 : a / b;
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            var q = lpos + lrot * Vector3.Scale(lscale, p);
+            return parentT == null ? q : parentT.TransformPoint(q);
+        }
+        public Vector3 InverseTransformPoint(Vector3 w)
+        {
+            var p = parentT == null ? w : parentT.InverseTransformPoint(w);
+            p = Quaternion.Inverse(lrot) * (p - lpos);
+            return new Vector3(Div(p.x, lscale.x), Div(p.y, lscale.y), Div(p.z, lscale.z));
+        }
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+
+        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
+        public int childCount => children.Count;
+        public int GetChildCount() => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
+        public void SetSiblingIndex(int index)
+        {
+            if (parentT == null) return;
+            parentT.children.Remove(this);
+            parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == (object)p) return true; return false; }
+        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+
+        public Transform Find(string n)
+        {
+            var t = this;
+            foreach (var part in n.Split('/'))
+            {
+                t = t.children.FirstOrDefault(c => c.gameObject.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p != null && p.IsChildOf(this)) return;
+            var before = gameObject.Subtree().Where(g => g.activeInHierarchy).ToList();
+            SetParentRaw(p, worldPositionStays);
+            EngineHost.ActiveChanged(before, gameObject);
+        }
+
+        internal void SetParentRaw(Transform p, bool worldPositionStays)
+        {
+            Vector3 wp = position, ws = lossyScale;
+            Quaternion wr = rotation;
+            parentT?.children.Remove(this);
+            parentT = p;
+            p?.children.Add(this);
+            if (!worldPositionStays) return;
+            if (p == null) { lpos = wp; lscale = ws; if (!Same(lrot, wr)) localRotation = wr; return; }
+            lpos = p.InverseTransformPoint(wp);
+            var s = p.lossyScale;
+            lscale = new Vector3(Div(ws.x, s.x), Div(ws.y, s.y), Div(ws.z, s.z));
+            var r = Quaternion.Inverse(p.rotation) * wr;
+            if (!Same(lrot, r)) localRotation = r;
+        }
+
+        static bool Same(Quaternion a, Quaternion b) =>
+            Math.Abs(a.x - b.x) < 1e-6f && Math.Abs(a.y - b.y) < 1e-6f && Math.Abs(a.z - b.z) < 1e-6f && Math.Abs(a.w - b.w) < 1e-6f;
+
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
+
+        public void Translate(Vector3 v) => Translate(v, Space.Self);
+        public void Translate(Vector3 v, Space relativeTo) => position += relativeTo == Space.Self ? rotation * v : v;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
+        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
+        public void Rotate(Vector3 euler, Space relativeTo)
+        {
+            var hint = eulerHint;
+            if (relativeTo == Space.Self) localRotation = lrot * Quaternion.Euler(euler);
+            else rotation = Quaternion.Euler(euler) * rotation;
+            if (hint is Vector3 h && h.x == 0 && h.y == 0 && euler.x == 0 && euler.y == 0) eulerHint = new Vector3(0, 0, h.z + euler.z);
+        }
+        public void LookAt(Vector3 target)
+        {
+            var d = target - position;
+            rotation = FromTo(new Vector3(1, 0, 0), d) * Quaternion.Euler(0, 0, 0);
+        }
+        public void LookAt(Transform target) => LookAt(target.position);
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta = new Vector2(100, 100);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 anchoredPosition { get => new Vector2(lpos.x, lpos.y); set => lpos = new Vector3(value.x, value.y, lpos.z); }
+    }
+
+    // ---- coroutines ----
+
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public virtual void Reset() { }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        public float waitTime;
+        double until = -1;
+        public WaitForSecondsRealtime(float time) { waitTime = time; }
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (until < 0) until = Time.ut + waitTime;
+                if (Time.ut < until - 1e-7) return true;
+                until = -1;
+                return false;
+            }
+        }
+    }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => !predicate();
+    }
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => predicate();
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal string methodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal bool done;
+        internal EngineHost.Wait wait;
+        internal int yieldFrame;
+        internal double until = -1;
+        internal Coroutine waitFor;
+        internal AsyncOperation async;
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        internal string scene;
+        internal bool additive;
+        public bool isDone { get; internal set; }
+        public float progress { get; internal set; }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+    }
+
+    // ---- time, input, screen ----
+
+    public static class Time
+    {
+        internal static double t, ut, ft, levelLoad;
+        internal static float dt = EngineHost.FrameTime, udt = EngineHost.FrameTime;
+        internal static int frames;
+        internal static bool inFixed;
+        static float scale = 1f;
+
+        public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
+        public static float deltaTime => inFixed ? fixedDeltaTime : dt;
+        public static float unscaledDeltaTime => udt;
+        public static float smoothDeltaTime => dt;
+        public static float time => (float)(inFixed ? ft : t);
+        public static float unscaledTime => (float)ut;
+        public static float fixedTime => (float)ft;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
+        public static float realtimeSinceStartup => (float)ut;
+        public static float timeSinceLevelLoad => (float)(t - levelLoad);
+        public static int frameCount => frames;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+
+        internal static void ResetClock()
+        {
+            t = ut = ft = levelLoad = 0;
+            dt = udt = EngineHost.FrameTime;
+            frames = 0;
+            inFixed = false;
+            scale = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        internal static bool mouseDown, prevDown, downEdge, upEdge;
+        internal static Vector3 mousePos, prevPos;
+        internal static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
+        static Touch[] touchList = new Touch[0];
+
+        public static Vector3 mousePosition => mousePos;
+        public static bool touchSupported => true;
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool anyKeyDown => keys.Count > 0 || downEdge;
+        public static bool GetMouseButton(int button) => button == 0 && mouseDown;
+        public static bool GetMouseButtonDown(int button) => button == 0 && downEdge;
+        public static bool GetMouseButtonUp(int button) => button == 0 && upEdge;
+        public static bool GetButton(string name) => name == "Fire1" && mouseDown;
+        public static bool GetButtonDown(string name) => name == "Fire1" && downEdge;
+        public static bool GetButtonUp(string name) => name == "Fire1" && upEdge;
+        public static float GetAxis(string name) => 0f;
+        public static bool GetKey(KeyCode key) => keys.Contains(key) || (key == KeyCode.Mouse0 && mouseDown);
+        public static bool GetKeyDown(KeyCode key) => keys.Contains(key) || (key == KeyCode.Mouse0 && downEdge);
+        public static bool GetKeyUp(KeyCode key) => key == KeyCode.Mouse0 && upEdge;
+        public static bool GetKey(string name) => GetKey(ParseKey(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(ParseKey(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(ParseKey(name));
+        public static int touchCount => touchList.Length;
+        public static Touch[] touches => (Touch[])touchList.Clone();
+        public static Touch GetTouch(int index) => touchList[index];
+
+        internal static KeyCode ParseKey(string name)
+        {
+            switch (name.ToLowerInvariant())
+            {
+                case "up": return KeyCode.UpArrow;
+                case "down": return KeyCode.DownArrow;
+                case "left": return KeyCode.LeftArrow;
+                case "right": return KeyCode.RightArrow;
+                case "enter": return KeyCode.Return;
+            }
+            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
+            return Enum.TryParse(name, true, out KeyCode k) ? k : throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+
+        internal static void BeginFrame()
+        {
+            downEdge = mouseDown && !prevDown;
+            upEdge = !mouseDown && prevDown;
+            keys = pendingKeys;
+            pendingKeys = new HashSet<KeyCode>();
+            if (downEdge || upEdge || mouseDown)
+            {
+                var delta = new Vector2(mousePos.x - prevPos.x, mousePos.y - prevPos.y);
+                var phase = downEdge ? TouchPhase.Began : upEdge ? TouchPhase.Ended
+                    : (delta.x != 0 || delta.y != 0) ? TouchPhase.Moved : TouchPhase.Stationary;
+                touchList = new[] { new Touch { fingerId = 0, position = new Vector2(mousePos.x, mousePos.y), deltaPosition = downEdge ? new Vector2(0, 0) : delta, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = phase } };
+            }
+            else touchList = new Touch[0];
+        }
+
+        internal static void EndFrame()
+        {
+            prevDown = mouseDown;
+            prevPos = mousePos;
+        }
+
+        internal static void Clear()
+        {
+            mouseDown = prevDown = downEdge = upEdge = false;
+            mousePos = prevPos = new Vector3(0, 0, 0);
+            pendingKeys = new HashSet<KeyCode>();
+            keys = new HashSet<KeyCode>();
+            touchList = new Touch[0];
+        }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+    }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 720;
+        public static int height { get; internal set; } = 1280;
+        public static float dpi => 320f;
+        public static bool fullScreen { get; set; } = true;
+        public static Resolution currentResolution { get; internal set; } = new Resolution { width = 720, height = 1280, refreshRate = 60 };
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+        }
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
+    }
+
+    // ---- PlayerPrefs ----
+
+    public static class PlayerPrefs
+    {
+        internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static string path;
+
+        public static int GetInt(string key) => GetInt(key, 0);
+        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static float GetFloat(string key) => GetFloat(key, 0f);
+        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static void SetFloat(string key, float value) => values[key] = value;
+        public static string GetString(string key) => GetString(key, "");
+        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static void SetString(string key, string value) => values[key] = value ?? "";
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) => values.Remove(key);
+        public static void DeleteAll() => values.Clear();
+
+        /// <summary>Writes the prefs to the file given to Load (host side; nothing if none).</summary>
+        public static void Save()
+        {
+            if (path == null) return;
+            var sb = new StringBuilder();
+            foreach (var kv in values.OrderBy(k => k.Key, StringComparer.Ordinal))
+            {
+                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
+                string val = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(val)).Append('\n');
+            }
+            File.WriteAllText(path, sb.ToString());
+        }
+
+        /// <summary>Host side: reads the prefs file at path (if it exists) and makes Save() write there.</summary>
+        public static void Load(string file)
+        {
+            path = file;
+            values.Clear();
+            if (!File.Exists(file)) return;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                var p = line.Split('\t');
+                if (p.Length != 3) continue;
+                string key = Unescape(p[1]), val = Unescape(p[2]);
+                if (p[0] == "int" && int.TryParse(val, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i)) values[key] = i;
+                else if (p[0] == "float" && float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out var f)) values[key] = f;
+                else if (p[0] == "string") values[key] = val;
+            }
+        }
+
+        internal static void Clear() { values.Clear(); path = null; }
+
+        static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+        static string Unescape(string s)
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '\\' && i + 1 < s.Length)
+                {
+                    char c = s[++i];
+                    sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+                }
+                else sb.Append(s[i]);
+            }
+            return sb.ToString();
+        }
+    }
+
+    // ---- Application, Debug ----
+
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public static int targetFrameRate { get; set; } = -1;
+        public static string version => "1.0";
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => true;
+
+        public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
+        public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
+        public static void OpenURL(string url) => EngineHost.Print("OpenURL: " + url);
+        public static void Quit()
+        {
+            EngineHost.Print("Application.Quit");
+            EngineHost.QuitRequested = true;
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => EngineHost.Print(message?.ToString() ?? "Null");
+        public static void Log(object message, Object context) => Log(message);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => EngineHost.Print("Warning: " + message);
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+        public static void LogError(object message) => EngineHost.Print("Error: " + message);
+        public static void LogError(object message, Object context) => LogError(message);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception exception) => EngineHost.Report("LogException", exception);
+    }
+
+    // ---- Camera ----
+
+    public class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+        public bool orthographic = true;
+        public float fieldOfView = 60f;
+        public float depth;
+        public Color backgroundColor;
+        public float aspect => (float)Screen.width / Screen.height;
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var g in EngineHost.objects.ToArray())
+                    if (!g.destroyed && g.activeInHierarchy && g.tag == "MainCamera")
+                        foreach (var c in g.components) if (c is Camera cam && !c.destroyed && cam.enabled) return cam;
+                return null;
+            }
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+        public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
+        public Vector3 ViewportToWorldPoint(Vector3 p)
+        {
+            var c = transform.position;
+            return new Vector3(c.x + (p.x - 0.5f) * 2f * orthographicSize * aspect, c.y + (p.y - 0.5f) * 2f * orthographicSize, c.z + p.z);
+        }
+        public Vector3 WorldToViewportPoint(Vector3 w)
+        {
+            var c = transform.position;
+            return new Vector3((w.x - c.x) / (2f * orthographicSize * aspect) + 0.5f, (w.y - c.y) / (2f * orthographicSize) + 0.5f, w.z - c.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
+        public Vector3 WorldToScreenPoint(Vector3 w) => ViewportToScreenPoint(WorldToViewportPoint(w));
+    }
+
+    // ---- WWW ----
+
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        volatile bool done;
+        byte[] data = new byte[0];
+        string err;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Task.Run(async () =>
+            {
+                try
+                {
+                    var r = await http.GetAsync(url);
+                    data = await r.Content.ReadAsByteArrayAsync();
+                    if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
+                }
+                catch (Exception e) { data = new byte[0]; err = e.Message; }
+                done = true;
+            });
+        }
+
+        public string url { get; }
+        public bool isDone => done;
+        public float progress => done ? 1f : 0f;
+        public int bytesDownloaded => done ? data.Length : 0;
+        public byte[] bytes => done ? data : new byte[0];
+        public string text => done ? Encoding.UTF8.GetString(data) : "";
+        public string error => done ? err : null;
+        public override bool keepWaiting => !done;
+        public void Dispose() { }
+    }
+
+    // ---- attributes ----
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+    }
+}
