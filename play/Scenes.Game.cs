@@ -39,6 +39,7 @@ static partial class Scenes
 
 		SceneKit.Add<SFXPlayer>("SFXPlayer", null, typeof(AudioSource));
 		AudioSource music = SceneKit.Add<AudioSource>("Music"), rainSFX = SceneKit.Add<AudioSource>("RainSFX");
+		rainSFX.clip = new AudioClip { name = "Rain" };
 		Light[] lights = Enumerable.Range(1, 4).Select(i => SceneKit.Add<Light>("Light" + i)).ToArray();
 
 		// Canvas: score, title, game UI, tutorial, result, pause, overlays, dialogs.
@@ -88,6 +89,12 @@ static partial class Scenes
 		Text("SpinCoinText", rewardCoin.transform).text = "+1 spin coin";
 		TextMeshProUGUI replay = Text("ReplayText", lose.transform);
 		GameObject retryAd = Off("RetryAdButton", lose.transform);
+		// Button captions, so that `show` tells which result buttons are up.
+		foreach (var (parent, n, caption) in new[] { (win, "NextButton", "Next"), (rewardBtn, "RewardAdText", "Watch ad: gems <sprite=2>"),
+			(rewardBonusBtn, "RewardBonusAdText", "Watch ad: 3-star bonus <sprite=2>"), (lose, "ContinueButton", "Continue 100<sprite=2>"),
+			(retryAd, "RetryAdText", "Watch ad: +4<sprite=4>"), (result, "HomeButton", "Home"),
+			(unlockBird, "UnlockBirdText", "New bird rescued!") })
+			Text(n, parent.transform).text = caption;
 		TextMeshProUGUI totalCoinResult = Text("TotalCoinResult", res), earnedCoinResult = Text("EarnedCoinResult", res),
 			gameOverResult = Text("GameOverResult", res), bonusEnergy = Text("BonusEnergy", res), bonusGem = Text("BonusGem", res);
 		GameObject ratePanel = Off("RatePanel", res, ANI);
@@ -156,14 +163,15 @@ static partial class Scenes
 		Set(bigLaser, ("laserSR", bigLaser.GetComponent<SpriteRenderer>()), ("ps", new ParticleSystem[2]));
 		GameObject rain = Off("Rain", null, PS);
 
-		// Endless pools: 14 block types x 5 copies as the generator's first children, then the items.
+		// Endless pools: 14 block types x 5 copies, the generator's children; the items Generate places.
 		BlockGenerator gen = SceneKit.Add<BlockGenerator>("BlockGenerator");
 		GameObject[] blocks = Enumerable.Range(0, 70).Select(i => Off((i / 5 < 6 ? "1" : "") + "Block" + (i / 5 + 1) + "_" + i % 5, gen.transform, BOX)).ToArray();
 		foreach (GameObject b in blocks) b.tag = "Spike";
 		GameObject cageMode = Off("CageMode", null);
 		GameObject upperSpike = At(Go("UpperSpike", cageMode.transform, BOX), 0, 6, "Spike");
 		gen.blockPrefabs = Enumerable.Range(0, 14).Select(i => blocks[i * 5]).ToArray();
-		gen.itemPrefabs = new[] { At(Off("Shield", gen.transform, BOX), 0, 0, "Shield"), At(Off("Booster", gen.transform, BOX), 0, 0, "Booster") };
+		Transform items = Go("Items", null).transform;
+		gen.itemPrefabs = new[] { At(Off("Shield", items, BOX), 0, 0, "Shield"), At(Off("Booster", items, BOX), 0, 0, "Booster") };
 		gen.gemPrefab = At(Off("Gem", null, BOX), 0, 0, "Gem");
 		gen.spikePrefab = At(Off("SpikeWall", null, BOX, typeof(SpikeController)), 0, 0, "Spike");
 		Set(gen, ("spikeContainer", Go("SpikeContainer", cageMode.transform).transform), ("block2", cageMode.transform), ("delta", 2.5f));
@@ -213,7 +221,7 @@ static partial class Scenes
 				("deadSprites", Sprites()), ("playerSprites", Sprites()), ("flapSprites", Sprites()));
 			Set(SceneKit.Add<CageDoor>("CageDoor", cage.transform, BOX), ("trigger", cageTrigger));
 
-			GameObject door = At(Go("Door", lv, BOX), 0, 6);
+			GameObject door = At(Go("Door", lv, BOX), 0, 2);
 			Button("DoorButton", lv, -1.5f, 1, ("obj", door), ("pressSFX", true), ("activeLaser", true));
 			SpearShooter spears = At(Go("SpearShooter", lv, typeof(SpearShooter)), 2.5f, 2).GetComponent<SpearShooter>();
 			GameObject spear = Go("Spear", spears.transform);

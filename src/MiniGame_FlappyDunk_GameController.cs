@@ -18,7 +18,7 @@ public class MiniGame_FlappyDunk_GameController : MonoBehaviour
     private TextMeshProUGUI scoreText, bestText;
     [SerializeField]
     private Image loadingBG;
-    private bool isStarted, isGameOver, isCollected, click;
+    private bool isStarted, isGameOver, isCollected, isLoading;
     private int score, best;
 
     private void Start()
@@ -59,7 +59,6 @@ public class MiniGame_FlappyDunk_GameController : MonoBehaviour
     {
         if (isGameOver) return;
         isGameOver = true;
-        click = false;
         resultUI.SetActive(true);
         gameUI.SetActive(false);
         rewardUI.SetActive(isCollected);
@@ -73,12 +72,9 @@ public class MiniGame_FlappyDunk_GameController : MonoBehaviour
     }
     public void ContinueClick()
     {
-        if (click) return;
-        click = true;
         if (!Support.Instance.IsRewardedAdInit())
         {
             MessageDialog.Instance.ShowMessage("<size=40>You need some Wifi to continue playing");
-            click = false;
             return;
         }
         // Support calls OnContinue when the reward is granted.
@@ -86,7 +82,6 @@ public class MiniGame_FlappyDunk_GameController : MonoBehaviour
     }
     public void OnContinue()
     {
-        click = false;
         isGameOver = false;
         resultUI.SetActive(false);
         gameUI.SetActive(true);
@@ -112,8 +107,8 @@ public class MiniGame_FlappyDunk_GameController : MonoBehaviour
     }
     public void LoadScene(string scene)
     {
-        if (click) return;
-        click = true;
+        if (isLoading) return;
+        isLoading = true;
         Time.timeScale = 1;
         StartCoroutine(Load(scene));
     }
