@@ -1,5 +1,6 @@
 // The Game scene as its scene file would hold it: story levels per chapter, endless pools, camera, player, UI.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -9,7 +10,7 @@ static partial class Scenes
 {
 	public static void Game()
 	{
-		Type TMP = typeof(TextMeshProUGUI), IMG = typeof(Image), SR = typeof(SpriteRenderer), ANI = typeof(Animator),
+		Type IMG = typeof(Image), SR = typeof(SpriteRenderer), ANI = typeof(Animator),
 			BOX = typeof(BoxCollider2D), RB = typeof(Rigidbody2D), PS = typeof(ParticleSystem);
 		GameObject Go(string name, Transform parent, params Type[] c) => SceneKit.Make(name, parent, c);
 		GameObject Off(string name, Transform parent, params Type[] c) => SceneKit.Hidden(SceneKit.Make(name, parent, c));
@@ -178,7 +179,7 @@ static partial class Scenes
 
 		// Story levels: a root per chapter and level (hidden; BlockGenerator shows the one played). Children 0-2 are
 		// the stars, then the pieces, the key, and last the level's walls (never hidden by the generator).
-		System.Collections.Generic.List<ButtonController> buttons = new System.Collections.Generic.List<ButtonController>();
+		List<ButtonController> buttons = new List<ButtonController>();
 		ButtonController Button(string name, Transform parent, float x, float y, params (string, object)[] fields)
 		{
 			ButtonController b = At(Go(name, parent, BOX, typeof(ButtonController)), x, y).GetComponent<ButtonController>();

@@ -1533,7 +1533,7 @@ public class GameController : MonoBehaviour
     {
         int t = 110;
         continueTutorial.active = false;
-        TextMeshProUGUI tutText = continueTutorial.GetComponentInChildren<TextMeshProUGUI>();
+        TextMeshProUGUI tutText = continueTutorial.GetComponentInChildren<TextMeshProUGUI>(true);
         tutText.text = "Okay, tap to fly";
         if (PlayerPrefs.GetInt("Tut1", 0) == 0)
         {

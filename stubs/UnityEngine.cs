@@ -1016,6 +1016,7 @@ namespace UnityEngine
         {
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
+            if (p == parentT) return;
             parentT?.children.Remove(this);
             parentT = p;
             p?.children.Add(this);
