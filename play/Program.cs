@@ -186,7 +186,10 @@ public static class Host
 		string reply = "";
 		InFrame(() =>
 		{
+			// The touching object sits under a holder, as a level's pieces do.
+			GameObject holder = new GameObject("Contact");
 			GameObject other = new GameObject(rest.Count > 0 ? string.Join(" ", rest) : a[2]) { tag = a[2] };
+			other.transform.SetParent(holder.transform);
 			other.transform.position = target.transform.position;
 			BoxCollider2D col = other.AddComponent<BoxCollider2D>();
 			col.isTrigger = mode != "collision";
@@ -197,7 +200,7 @@ public static class Host
 				if (mode != "collision" && Deliver(mb, mode == "exit" ? "OnTriggerExit2D" : "OnTriggerEnter2D", typeof(Collider2D), col)) sent.Add(mb.GetType().Name);
 				if (mode != "trigger" && Deliver(mb, mode == "exit" ? "OnCollisionExit2D" : "OnCollisionEnter2D", typeof(Collision2D), hit)) sent.Add(mb.GetType().Name);
 			}
-			UnityEngine.Object.Destroy(other);
+			UnityEngine.Object.Destroy(holder);
 			if (sent.Count == 0) reply = "no script on " + target.name + " takes the " + mode + " contact";
 		});
 		return reply;

@@ -42,20 +42,20 @@ static partial class Scenes
 		Transform[] s = Kids(root, 8, "Scene", typeof(Animator)).Select(g => Hidden(g).transform).ToArray();
 
 		GameObject story = Hidden(Make("StoryPanel", canvas));
-		GameObject start = Hidden(Make("StartButton", canvas, typeof(Button)));
+		GameObject start = Hidden(Make("StartButton", canvas));
 		GameObject tap = Make("TapText", canvas, typeof(TextMeshProUGUI));
 		tap.GetComponent<TextMeshProUGUI>().text = "Tap!";
 		Set(intro, "storyPanel", story);
 		Set(intro, "storyText", Add<TextMeshProUGUI>("StoryText", story.transform));
-		Set(intro, "nextBtn", Hidden(Make("NextButton", story.transform, typeof(Button))));
-		Set(intro, "skipBtn", Hidden(Make("SkipButton", canvas, typeof(Button))));
+		Set(intro, "nextBtn", Hidden(Make("NextButton", story.transform)));
+		Set(intro, "skipBtn", Hidden(Make("SkipButton", canvas)));
 		Set(intro, "startButton", start);
 		Set(intro, "prologueText", Add<TextMeshProUGUI>("PrologueText", start.transform));
 		Set(intro, "tapText", tap);
 		Set(intro, "black", Add<Image>("Black", canvas));
 		Set(intro, "touchIcon", Add<Image>("TouchIcon", canvas));
 		Set(intro, "dontTouchIcon", Add<Image>("DontTouchIcon", canvas));
-		Set(intro, "scene1Lines", new List<string> { "Another quiet night in the jungle...", "Let's wait for the <bmorning" });
+		Set(intro, "scene1Lines", new List<string> { "(scene 1, line 1)", "(scene 1, line 2)" });
 
 		// Scene 1: night to morning, the props that react to taps, the butterflies, the eagle passing.
 		Set(intro, "sun", Make("Sun", s[0]).transform);

@@ -18,18 +18,4 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
     }
-
-    public class Button : MonoBehaviour
-    {
-        public class ButtonClickedEvent
-        {
-            readonly List<Action> listeners = new List<Action>();
-            public void AddListener(Action call) { listeners.Add(call); }
-            public void RemoveAllListeners() { listeners.Clear(); }
-            public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-        }
-
-        public bool interactable = true;
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
-    }
 }
