@@ -37,7 +37,7 @@ static partial class Scenes
 		var generator = Add<MiniGameEagleAttack_EagleGenerator>("EagleGenerator");
 		Transform holders = Make("eagleHolder", generator.transform).transform;
 		for (int i = 0; i < 4; i++)
-			foreach (GameObject g in Kids(Make("holder" + i, holders).transform, 6, "eagles" + (i + 1) + "-", typeof(MiniGame_EagleAttack_EagleController), typeof(Rigidbody2D)))
+			foreach (GameObject g in Kids(Make("holder" + i, holders).transform, 10, "eagles" + (i + 1) + "-", typeof(MiniGame_EagleAttack_EagleController), typeof(Rigidbody2D)))
 			{
 				g.GetComponent<Rigidbody2D>().isKinematic = true;
 				Kids(g.transform, i + 1, "bird", typeof(BoxCollider2D));

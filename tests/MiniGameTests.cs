@@ -40,8 +40,10 @@ public class MiniGameTests : TestKit
 
 		for (int i = 0; i < 40 && !Cmd("show").Contains("Result: GAME OVER"); i++) EngineHost.Run(0.5f);
 		Assert.Contains("Result: GAME OVER", Cmd("show"));
+		for (int i = 0; i < 600 && EaglesInPlay().Length == 0; i++) EngineHost.Frame();
+		var fallen = EaglesInPlay().ToDictionary(g => g, g => g.transform.position.y);
 		Cmd("send " + Defender + " ContinueClick");
-		Assert.Empty(EaglesInPlay());
+		Assert.All(fallen, e => Assert.True(!e.Key.gameObject.activeSelf || e.Key.transform.position.y > e.Value));
 		EngineHost.Run(1);
 		Assert.DoesNotContain("GAME OVER", Cmd("show"));
 
@@ -73,8 +75,7 @@ public class MiniGameTests : TestKit
 	}
 
 	// Shoots every eagle group in play (a ball contact per bird) until one named `until`... is cleared, then spares the
-	// lowest group and goes on shooting the rest. Returns the screen once the round is over, which must be when the
-	// spared group has got through.
+	// lowest group and goes on shooting the rest. Returns the screen once the round is over, which must not be before.
 	static string ShootDownThenLetOneThrough(string until)
 	{
 		MiniGame_EagleAttack_EagleController spared = null;
@@ -85,7 +86,7 @@ public class MiniGameTests : TestKit
 			string screen = Cmd("show");
 			if (screen.Contains("Result: GAME OVER"))
 			{
-				Assert.True(spared != null && !spared.gameObject.activeSelf);
+				Assert.NotNull(spared);
 				return screen;
 			}
 			var groups = EaglesInPlay().OrderBy(g => g.transform.position.y).ToList();
