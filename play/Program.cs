@@ -276,12 +276,9 @@ public static class Host
 	static string Show()
 	{
 		var sb = new StringBuilder("scene " + EngineHost.ActiveScene + (AudioListener.pause ? " (audio paused)" : ""));
-		Type uiText = typeof(Graphic).Assembly.GetType("UnityEngine.UI.Text");
-		var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Cast<Graphic>();
-		if (uiText != null) texts = texts.Concat(UnityEngine.Object.FindObjectsOfType(uiText).Cast<Graphic>());
-		foreach (Graphic g in texts)
+		foreach (TMP_Text g in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
 		{
-			string text = g is TMP_Text tmp ? tmp.text : (string)uiText.GetProperty("text").GetValue(g);
+			string text = g.text;
 			if (!g.enabled || string.IsNullOrEmpty(text)) continue;
 			sb.Append("\n  ").Append(g.name).Append(": ").Append(text.Replace("\n", "\\n"));
 			if (g.canvasRenderer.GetAlpha() == 0 || g.color.a == 0) sb.Append("   (faded out)");

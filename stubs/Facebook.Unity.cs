@@ -26,7 +26,6 @@ namespace Facebook.Unity
 	public class LoggedAppEvent
 	{
 		public string Name;
-		public float? ValueToSum;
 		public Dictionary<string, object> Parameters;
 	}
 
@@ -51,7 +50,7 @@ namespace Facebook.Unity
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(new LoggedAppEvent { Name = logEvent, ValueToSum = valueToSum, Parameters = parameters ?? new Dictionary<string, object>() });
+			LoggedEvents.Add(new LoggedAppEvent { Name = logEvent, Parameters = parameters ?? new Dictionary<string, object>() });
 			string args = parameters == null ? "" : string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value));
 			UnityEngine.Debug.Log("FB event " + logEvent + " {" + args + "}");
 		}

@@ -20,7 +20,6 @@ namespace GoogleMobileAds.Api
 
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
-		public string Message;
 	}
 
 	public class BannerView
@@ -28,8 +27,6 @@ namespace GoogleMobileAds.Api
 		// The last banner made, for a run or a test to look at.
 		public static BannerView Last { get; private set; }
 
-		public string AdUnitId { get; private set; }
-		public bool IsLoaded { get; private set; }
 		public bool IsShown { get; private set; }
 
 		public event EventHandler<EventArgs> OnAdLoaded;
@@ -38,13 +35,11 @@ namespace GoogleMobileAds.Api
 
 		public BannerView(string adUnitId, AdSize size, AdPosition position)
 		{
-			AdUnitId = adUnitId;
 			Last = this;
 		}
 
 		public void LoadAd(AdRequest request)
 		{
-			IsLoaded = true;
 			if (OnAdLoaded != null)
 				OnAdLoaded(this, EventArgs.Empty);
 		}

@@ -1,8 +1,5 @@
 // Stand-in for Unity IAP receipt validation (UnityEngine.Purchasing.Security): only the namespace is imported by src; nothing validates here.
 namespace UnityEngine.Purchasing.Security
 {
-	public interface IPurchaseReceipt
-	{
-		string productID { get; }
-	}
+	public interface IPurchaseReceipt { }
 }

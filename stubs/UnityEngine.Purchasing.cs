@@ -12,8 +12,7 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public ProductType type { get; private set; }
-		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+		public ProductDefinition(string id) { this.id = id; }
 	}
 
 	public class Product
@@ -25,7 +24,6 @@ namespace UnityEngine.Purchasing
 	public class ProductCollection
 	{
 		readonly List<Product> list = new List<Product>();
-		public Product[] all { get { return list.ToArray(); } }
 		internal void Add(Product p) { list.Add(p); }
 		public Product WithID(string id) { return list.Find(p => p.definition.id == id); }
 	}
@@ -76,7 +74,7 @@ namespace UnityEngine.Purchasing
 		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.Add(new Product(new ProductDefinition(id, type)));
+			products.Add(new Product(new ProductDefinition(id)));
 			return this;
 		}
 	}
@@ -114,7 +112,7 @@ namespace UnityEngine.Purchasing
 			Product product = products.WithID(productId);
 			if (product == null)
 			{
-				listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable)), PurchaseFailureReason.ProductUnavailable);
+				listener.OnPurchaseFailed(new Product(new ProductDefinition(productId)), PurchaseFailureReason.ProductUnavailable);
 				return;
 			}
 			if (!pay)

@@ -20,12 +20,12 @@ namespace UnityEngine
     ///   it returns, then run for active objects in creation order; Start runs before each object's first Update.
     /// LoadScene(name): load now (SceneManager.LoadScene/LoadSceneAsync called inside a frame load at the frame's end);
     ///   a load destroys every object not marked DontDestroyOnLoad. ActiveScene: the loaded scene's name.
-    /// Frame(): one frame of 1/60 s: Starts, fixed steps of 0.02 s (FixedUpdate, Physics2D.Simulate, WaitForFixedUpdate),
+    /// Frame(): one frame of 1/60 s: Starts, fixed steps of 0.02 s (FixedUpdate, Physics2D.Simulate),
     ///   Starts, Update, coroutines, Invoke timers, LateUpdate, WaitForEndOfFrame, destroys, scene loads.
     /// Run(seconds): frames for that long. Reset(): destroy everything (DontDestroyOnLoad too, no messages), clear
     ///   PlayerPrefs and its file, time, timeScale 1, input, pending loads, Output, Errors; registered scenes are kept.
     /// Input for the next Frame(): SetMouse(down, pos) (Fire1 / mouse 0 / one touch; edges found per frame),
-    ///   PressKey(KeyCode or name) for one frame. SetScreen(w, h).
+    ///   PressKey(KeyCode or name) for one frame.
     /// Pause(bool): OnApplicationPause to every active object's scripts (pausing saves PlayerPrefs). Quit(): OnApplicationQuit
     ///   to all and PlayerPrefs.Save(); QuitRequested is set by Application.Quit.
     /// PlayerPrefs.Load(path) reads a prefs file and makes PlayerPrefs.Save() write there; Prefs lists the saved values.
@@ -38,7 +38,6 @@ namespace UnityEngine
         public static readonly List<string> Errors = new List<string>();
         public static bool QuitRequested { get; internal set; }
         public static string ActiveScene { get; private set; } = "";
-        public static IEnumerable<string> Scenes => sceneOrder;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -58,7 +57,6 @@ namespace UnityEngine
             scenes[name] = build;
         }
 
-        public static int SceneIndex(string name) => sceneOrder.IndexOf(name);
         public static string SceneName(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
 
         public static void LoadScene(string name) => RequestLoad(name, false);
@@ -98,10 +96,8 @@ namespace UnityEngine
             try
             {
                 Time.frames++;
-                Time.udt = FrameTime;
                 Time.dt = FrameTime * Time.timeScale;
                 Time.t += Time.dt;
-                Time.ut += FrameTime;
                 Input.BeginFrame();
                 RunStarts();
                 while (Time.ft + Time.fixedDeltaTime <= Time.t + 1e-9)
@@ -113,7 +109,6 @@ namespace UnityEngine
                         SendAll("FixedUpdate");
                         try { Physics2D.Simulate(Time.fixedDeltaTime); }
                         catch (Exception e) { Report("Physics2D.Simulate", e); }
-                        RunCoroutines(Wait.FixedUpdate);
                     }
                     finally { Time.inFixed = false; }
                 }
@@ -187,12 +182,6 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) => Input.pendingKeys.Add(key);
         public static void PressKey(string name) => PressKey(Input.ParseKey(name));
-
-        public static void SetScreen(int width, int height)
-        {
-            Screen.width = width; Screen.height = height;
-            Screen.currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
-        }
 
         public static void Pause(bool paused)
         {
@@ -350,7 +339,7 @@ namespace UnityEngine
             }
         }
 
-        internal enum Wait { Frame, FixedUpdate, EndOfFrame }
+        internal enum Wait { Frame, EndOfFrame }
 
         static void RunCoroutines(Wait phase)
         {
@@ -361,7 +350,6 @@ namespace UnityEngine
                 bool ready;
                 switch (co.wait)
                 {
-                    case Wait.FixedUpdate: ready = phase == Wait.FixedUpdate; break;
                     case Wait.EndOfFrame: ready = phase == Wait.EndOfFrame; break;
                     default:
                         ready = phase == Wait.Frame && Time.frames > co.yieldFrame;
@@ -394,7 +382,6 @@ namespace UnityEngine
                     case IEnumerator nested: co.stack.Push(nested); continue;
                     case WaitForSeconds w: co.until = Time.t + w.seconds; return;
                     case WaitForEndOfFrame _: co.wait = Wait.EndOfFrame; return;
-                    case WaitForFixedUpdate _: co.wait = Wait.FixedUpdate; return;
                     case Coroutine c: co.waitFor = c; return;
                     case AsyncOperation a: co.async = a; return;
                     default: return;
@@ -408,10 +395,8 @@ namespace UnityEngine
             {
                 if (e.cancelled) continue;
                 if (e.owner.destroyed) { e.cancelled = true; continue; }
-                if (Time.t < e.at - 1e-7 || e.lastFrame == Time.frames) continue;
-                e.lastFrame = Time.frames;
-                if (e.rate < 0) e.cancelled = true;
-                else e.at += Math.Max(e.rate, 0);
+                if (Time.t < e.at - 1e-7) continue;
+                e.cancelled = true;
                 var m = FindMethod(e.owner.GetType(), e.method, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                 else Invoke(e.owner, m, Array.Empty<object>());
@@ -492,8 +477,6 @@ namespace UnityEngine
         public MonoBehaviour owner;
         public string method;
         public double at;
-        public float rate = -1;
-        public int lastFrame = -1;
         public bool cancelled;
     }
 
@@ -505,7 +488,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -521,8 +503,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         public static void Destroy(Object obj) => EngineHost.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => EngineHost.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj, true);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -530,20 +510,10 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject.sceneName = GameObject.DontDestroyScene;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, default, default, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, default, default, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Clone(original, parent, worldPositionStays, default, default, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, false, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Clone(original, parent, false, position, rotation, true);
-        public static Object Instantiate(Object original) => Clone(original, null, false, default, default, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation, true);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => Find(type).FirstOrDefault();
         public static Object[] FindObjectsOfType(Type type) => Find(type).ToArray();
 
         static IEnumerable<Object> Find(Type type)
@@ -559,7 +529,7 @@ namespace UnityEngine
 
         // ---- Instantiate: copies the object, its children and its components' fields; references into the copy are remapped ----
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool place)
+        static Object Clone(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -577,14 +547,12 @@ namespace UnityEngine
             copy.name = src.name + "(Clone)";
             foreach (var (a, b) in pairs) CopyFields(a, b, map);
             var t = copy.transform;
-            if (src.transform.parentT != null && (parent == null || worldStays))
+            if (src.transform.parentT != null)
             {
                 t.position = src.transform.position;
                 t.rotation = src.transform.rotation;
                 t.localScale = src.transform.lossyScale;
             }
-            if (parent != null) t.SetParentRaw(parent, worldStays);
-            if (place) { t.position = pos; t.rotation = rot; }
             if (!EngineHost.deferring)
                 foreach (var g in copy.Subtree())
                     if (!g.destroyed && g.activeInHierarchy) EngineHost.Activate(g);
@@ -666,7 +634,6 @@ namespace UnityEngine
         internal string sceneName;
         Transform tf;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -674,10 +641,6 @@ namespace UnityEngine
             components.Add(tf);
             sceneName = EngineHost.ActiveScene;
             EngineHost.objects.Add(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => tf;
@@ -687,7 +650,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (tf.parentT == null || tf.parentT.gameObject.activeInHierarchy);
         public bool active { get => activeInHierarchy; set => SetActive(value); }
-        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.sceneName);
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
@@ -731,8 +693,7 @@ namespace UnityEngine
                 return tf;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
@@ -747,7 +708,6 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -760,32 +720,6 @@ namespace UnityEngine
                 if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) is T c) return c;
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = tf; t != null; t = t.parentT)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            bool got = false;
-            foreach (var c in components.ToArray())
-            {
-                if (c.destroyed) continue;
-                var m1 = EngineHost.FindMethod(c.GetType(), methodName, 1);
-                var m0 = EngineHost.FindMethod(c.GetType(), methodName, 0);
-                if (m1 != null && (value != null || m0 == null)) { EngineHost.Invoke(c, m1, new[] { value }); got = true; }
-                else if (m0 != null) { EngineHost.Invoke(c, m0, Array.Empty<object>()); got = true; }
-            }
-            if (!got && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
 
         public static GameObject Find(string name)
         {
@@ -793,14 +727,7 @@ namespace UnityEngine
                 if (!g.destroyed && g.activeInHierarchy && g.name == name) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
 
     public class Component : Object
     {
@@ -815,18 +742,10 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public Component GetComponent(string type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component
@@ -853,24 +772,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) => Debug.Log(message);
-
-        public Coroutine StartCoroutine(IEnumerator routine) => StartRoutine(routine, null);
-
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = EngineHost.FindMethod(GetType(), methodName, 1);
-            if (m == null || value == null) m = EngineHost.FindMethod(GetType(), methodName, 0) ?? m;
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var args = m.GetParameters().Length == 1 ? new[] { value } : Array.Empty<object>();
-            IEnumerator e;
-            try { e = m.Invoke(this, args) as IEnumerator; }
-            catch (Exception ex) { EngineHost.Report(GetType().Name + "." + methodName, ex); return null; }
-            return e == null ? null : StartRoutine(e, methodName);
-        }
-
-        Coroutine StartRoutine(IEnumerator routine, string methodName)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
             if (destroyed || !gameObject.activeInHierarchy)
@@ -878,22 +780,13 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = this, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = this, routine = routine };
             co.stack.Push(routine);
             EngineHost.coroutines.Add(co);
             EngineHost.Step(co);
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in EngineHost.coroutines) if (co.owner == (object)this && co.routine == routine) co.done = true;
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in EngineHost.coroutines) if (co.owner == (object)this && co.methodName == methodName) co.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (var co in EngineHost.coroutines) if (co.owner == (object)this) co.done = true;
@@ -901,18 +794,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) =>
             EngineHost.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.t + time });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            EngineHost.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.t + time, rate = repeatRate });
-        public void CancelInvoke()
-        {
-            foreach (var e in EngineHost.invokes) if (e.owner == (object)this) e.cancelled = true;
-        }
-        public void CancelInvoke(string methodName)
-        {
-            foreach (var e in EngineHost.invokes) if (e.owner == (object)this && e.method == methodName) e.cancelled = true;
-        }
-        public bool IsInvoking() => EngineHost.invokes.Any(e => e.owner == (object)this && !e.cancelled);
-        public bool IsInvoking(string methodName) => EngineHost.invokes.Any(e => e.owner == (object)this && !e.cancelled && e.method == methodName);
     }
 
     public class Transform : Component, IEnumerable
@@ -951,7 +832,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
         public Vector3 right { get => rotation * new Vector3(1, 0, 0); set => rotation = FromTo(new Vector3(1, 0, 0), value); }
         public Vector3 up { get => rotation * new Vector3(0, 1, 0); set => rotation = FromTo(new Vector3(0, 1, 0), value); }
-        public Vector3 forward => rotation * new Vector3(0, 0, 1);
 
         static Quaternion FromTo(Vector3 from, Vector3 to)
         {
@@ -973,23 +853,12 @@ namespace UnityEngine
             p = Quaternion.Inverse(lrot) * (p - lpos);
             return new Vector3(Div(p.x, lscale.x), Div(p.y, lscale.y), Div(p.z, lscale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public int GetChildCount() => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == (object)p) return true; return false; }
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -1032,36 +901,11 @@ namespace UnityEngine
 
         static bool Same(Quaternion a, Quaternion b) =>
             Math.Abs(a.x - b.x) < 1e-6f && Math.Abs(a.y - b.y) < 1e-6f && Math.Abs(a.z - b.z) < 1e-6f && Math.Abs(a.w - b.w) < 1e-6f;
-
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-
-        public void Translate(Vector3 v) => Translate(v, Space.Self);
-        public void Translate(Vector3 v, Space relativeTo) => position += relativeTo == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(Vector3 euler, Space relativeTo)
-        {
-            var hint = eulerHint;
-            if (relativeTo == Space.Self) localRotation = lrot * Quaternion.Euler(euler);
-            else rotation = Quaternion.Euler(euler) * rotation;
-            if (hint is Vector3 h && h.x == 0 && h.y == 0 && euler.x == 0 && euler.y == 0) eulerHint = new Vector3(0, 0, h.z + euler.z);
-        }
-        public void LookAt(Vector3 target)
-        {
-            var d = target - position;
-            rotation = FromTo(new Vector3(1, 0, 0), d) * Quaternion.Euler(0, 0, 0);
-        }
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get => new Vector2(lpos.x, lpos.y); set => lpos = new Vector3(value.x, value.y, lpos.z); }
     }
 
     // ---- coroutines ----
@@ -1074,7 +918,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -1084,40 +927,10 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime;
-        double until = -1;
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.ut + waitTime;
-                if (Time.ut < until - 1e-7) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal EngineHost.Wait wait;
@@ -1134,37 +947,30 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     // ---- time, input, screen ----
 
     public static class Time
     {
-        internal static double t, ut, ft, levelLoad;
-        internal static float dt = EngineHost.FrameTime, udt = EngineHost.FrameTime;
+        internal static double t, ft, levelLoad;
+        internal static float dt = EngineHost.FrameTime;
         internal static int frames;
         internal static bool inFixed;
         static float scale = 1f;
 
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledDeltaTime => udt;
         public static float smoothDeltaTime => dt;
         public static float time => (float)(inFixed ? ft : t);
-        public static float unscaledTime => (float)ut;
-        public static float fixedTime => (float)ft;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float realtimeSinceStartup => (float)ut;
         public static float timeSinceLevelLoad => (float)(t - levelLoad);
         public static int frameCount => frames;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void ResetClock()
         {
-            t = ut = ft = levelLoad = 0;
-            dt = udt = EngineHost.FrameTime;
+            t = ft = levelLoad = 0;
+            dt = EngineHost.FrameTime;
             frames = 0;
             inFixed = false;
             scale = 1f;
@@ -1185,11 +991,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -1201,24 +1003,11 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition => mousePos;
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKeyDown => keys.Count > 0 || downEdge;
-        public static bool GetMouseButton(int button) => button == 0 && mouseDown;
-        public static bool GetMouseButtonDown(int button) => button == 0 && downEdge;
-        public static bool GetMouseButtonUp(int button) => button == 0 && upEdge;
-        public static bool GetButton(string name) => name == "Fire1" && mouseDown;
         public static bool GetButtonDown(string name) => name == "Fire1" && downEdge;
         public static bool GetButtonUp(string name) => name == "Fire1" && upEdge;
-        public static float GetAxis(string name) => 0f;
-        public static bool GetKey(KeyCode key) => keys.Contains(key) || (key == KeyCode.Mouse0 && mouseDown);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) || (key == KeyCode.Mouse0 && downEdge);
-        public static bool GetKeyUp(KeyCode key) => key == KeyCode.Mouse0 && upEdge;
-        public static bool GetKey(string name) => GetKey(ParseKey(name));
         public static bool GetKeyDown(string name) => GetKeyDown(ParseKey(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(ParseKey(name));
         public static int touchCount => touchList.Length;
-        public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
 
         internal static KeyCode ParseKey(string name)
@@ -1246,7 +1035,7 @@ namespace UnityEngine
                 var delta = new Vector2(mousePos.x - prevPos.x, mousePos.y - prevPos.y);
                 var phase = downEdge ? TouchPhase.Began : upEdge ? TouchPhase.Ended
                     : (delta.x != 0 || delta.y != 0) ? TouchPhase.Moved : TouchPhase.Stationary;
-                touchList = new[] { new Touch { fingerId = 0, position = new Vector2(mousePos.x, mousePos.y), deltaPosition = downEdge ? new Vector2(0, 0) : delta, deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = phase } };
+                touchList = new[] { new Touch { position = new Vector2(mousePos.x, mousePos.y), phase = phase } };
             }
             else touchList = new Touch[0];
         }
@@ -1279,14 +1068,12 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 720;
         public static int height { get; internal set; } = 1280;
-        public static float dpi => 320f;
         public static bool fullScreen { get; set; } = true;
         public static Resolution currentResolution { get; internal set; } = new Resolution { width = 720, height = 1280, refreshRate = 60 };
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width; Screen.height = height; fullScreen = fullscreen;
         }
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
     }
 
     // ---- PlayerPrefs ----
@@ -1299,14 +1086,11 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => values[key] = value ?? "";
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
 
         /// <summary>Writes the prefs to the file given to Load (host side; nothing if none).</summary>
@@ -1361,16 +1145,10 @@ namespace UnityEngine
 
     // ---- Application, Debug ----
 
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
         public static string version => "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
 
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
@@ -1385,14 +1163,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Print(message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarning(object message) => EngineHost.Print("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => EngineHost.Print("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void LogException(Exception exception) => EngineHost.Report("LogException", exception);
     }
 
     // ---- Camera ----
@@ -1400,13 +1171,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
-        public float depth;
-        public Color backgroundColor;
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public static Camera main
         {
@@ -1437,38 +1202,30 @@ namespace UnityEngine
 
     // ---- WWW ----
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         volatile bool done;
         byte[] data = new byte[0];
-        string err;
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
                 {
                     var r = await http.GetAsync(url);
                     data = await r.Content.ReadAsByteArrayAsync();
-                    if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
                 }
-                catch (Exception e) { data = new byte[0]; err = e.Message; }
+                catch (Exception) { data = new byte[0]; }
                 done = true;
             });
         }
 
-        public string url { get; }
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public int bytesDownloaded => done ? data.Length : 0;
-        public byte[] bytes => done ? data : new byte[0];
         public string text => done ? Encoding.UTF8.GetString(data) : "";
-        public string error => done ? err : null;
         public override bool keepWaiting => !done;
-        public void Dispose() { }
     }
 
     // ---- attributes ----
@@ -1477,19 +1234,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }
 
@@ -1510,7 +1259,6 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
@@ -1556,7 +1304,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -1571,7 +1318,6 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
         // Unity order: rotate about Z, then X, then Y (degrees).
         public static Quaternion Euler(float ex, float ey, float ez) =>
@@ -1633,11 +1379,6 @@ namespace UnityEngine
         }
         public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
         public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-        public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-        public override bool Equals(object o) => o is Color c && this == c;
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
@@ -1646,13 +1387,11 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180);
         public const float Rad2Deg = (float)(180 / Math.PI);
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
@@ -1680,16 +1419,7 @@ namespace UnityEngine
     {
         // The layers src names, at fixed indices (0..7 are Unity's built-ins).
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Wall" };
-        public int value;
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 }
 
@@ -1757,8 +1487,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float bounciness;
-        public float friction = 0.4f;
         public PhysicsMaterial2D() { }
     }
 
@@ -1770,7 +1498,7 @@ namespace UnityEngine
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         // Ray in world space; returns hit distance along the unit direction, or -1.
-        internal virtual float Cast(Vector2 origin, Vector2 dir, out Vector2 normal) { normal = Vector2.zero; return -1f; }
+        internal virtual float Cast(Vector2 origin, Vector2 dir) { return -1f; }
 
         internal Vector2 WorldScale()
         {
@@ -1784,9 +1512,8 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        internal override float Cast(Vector2 origin, Vector2 dir, out Vector2 normal)
+        internal override float Cast(Vector2 origin, Vector2 dir)
         {
-            normal = Vector2.zero;
             Vector2 s = WorldScale();
             Quaternion rot = Quaternion.Euler(0, 0, transform.eulerAngles.z), inv = Quaternion.Inverse(rot);
             Vector2 center = (Vector2)transform.position + (Vector2)(rot * new Vector3(offset.x * s.x, offset.y * s.y));
@@ -1794,21 +1521,18 @@ namespace UnityEngine
             float hx = size.x * s.x / 2, hy = size.y * s.y / 2;
             if (Mathf.Abs(o.x) <= hx && Mathf.Abs(o.y) <= hy) return 0f;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            Vector2 n = Vector2.zero;
-            if (!Slab(o.x, d.x, hx, new Vector2(1, 0), ref tmin, ref tmax, ref n)) return -1f;
-            if (!Slab(o.y, d.y, hy, new Vector2(0, 1), ref tmin, ref tmax, ref n)) return -1f;
+            if (!Slab(o.x, d.x, hx, ref tmin, ref tmax)) return -1f;
+            if (!Slab(o.y, d.y, hy, ref tmin, ref tmax)) return -1f;
             if (tmin < 0 || tmin > tmax) return -1f;
-            normal = rot * (Vector3)n;
             return tmin;
         }
 
-        static bool Slab(float o, float d, float h, Vector2 axis, ref float tmin, ref float tmax, ref Vector2 n)
+        static bool Slab(float o, float d, float h, ref float tmin, ref float tmax)
         {
             if (Mathf.Abs(d) < 1e-8f) return Mathf.Abs(o) <= h;
             float t1 = (-h - o) / d, t2 = (h - o) / d;
-            Vector2 n1 = -axis;
-            if (t1 > t2) { float x = t1; t1 = t2; t2 = x; n1 = axis; }
-            if (t1 > tmin) { tmin = t1; n = n1; }
+            if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+            if (t1 > tmin) tmin = t1;
             if (t2 < tmax) tmax = t2;
             return true;
         }
@@ -1818,9 +1542,8 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
 
-        internal override float Cast(Vector2 origin, Vector2 dir, out Vector2 normal)
+        internal override float Cast(Vector2 origin, Vector2 dir)
         {
-            normal = Vector2.zero;
             Vector2 s = WorldScale();
             Quaternion rot = Quaternion.Euler(0, 0, transform.eulerAngles.z);
             Vector2 center = (Vector2)transform.position + (Vector2)(rot * new Vector3(offset.x * s.x, offset.y * s.y));
@@ -1830,9 +1553,7 @@ namespace UnityEngine
             if (c <= 0) return 0f;
             float b = Vector2.Dot(m, dir), disc = b * b - c;
             if (b > 0 || disc < 0) return -1f;
-            float t = -b - Mathf.Sqrt(disc);
-            normal = (origin + dir * t - center).normalized;
-            return t;
+            return -b - Mathf.Sqrt(disc);
         }
     }
 
@@ -1849,12 +1570,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public float distance { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
     // What the host hands to OnCollisionEnter2D/Exit2D: the other object's collider.
@@ -1889,11 +1604,11 @@ namespace UnityEngine
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                float t = c.Cast(origin, dir, out Vector2 n);
+                float t = c.Cast(origin, dir);
                 if (t < 0 || t > bestT) continue;
                 if (best.collider != null && t == bestT) continue;
                 bestT = t;
-                best = new RaycastHit2D { collider = c, point = origin + dir * t, normal = n, distance = t };
+                best = new RaycastHit2D { collider = c };
             }
             return best;
         }
@@ -1912,9 +1627,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool isPlaying { get; private set; }
         // Every clip given to PlayOneShot, in order (for runs and tests).
         public List<AudioClip> oneShots = new List<AudioClip>();
@@ -1922,14 +1635,12 @@ namespace UnityEngine
         public void Play() { isPlaying = clip != null; }
         public void PlayDelayed(float delay) { Play(); }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) { oneShots.Add(c); }
     }
 
     public class AudioListener : Behaviour
     {
         public static bool pause;
-        public static float volume = 1f;
     }
 
     public class Sprite : Object
@@ -1940,19 +1651,16 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         // Every SetTrigger name in order, and the last one; Play's state name.
         public List<string> triggers = new List<string>();
         public string lastTrigger;
@@ -1960,16 +1668,10 @@ namespace UnityEngine
         List<string> names = new List<string>();
         List<object> values = new List<object>();
 
-        object Get(string name) { int i = names.IndexOf(name); return i < 0 ? null : values[i]; }
         void Set(string name, object v) { int i = names.IndexOf(name); if (i < 0) { names.Add(name); values.Add(v); } else values[i] = v; }
 
         public void SetTrigger(string name) { triggers.Add(name); lastTrigger = name; }
         public void SetBool(string name, bool value) => Set(name, value);
-        public bool GetBool(string name) => Get(name) is bool b && b;
-        public void SetInteger(string name, int value) => Set(name, value);
-        public int GetInteger(string name) => Get(name) is int i ? i : 0;
-        public void SetFloat(string name, float value) => Set(name, value);
-        public float GetFloat(string name) => Get(name) is float f ? f : 0f;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { currentState = stateName; }
     }
 
@@ -1984,12 +1686,10 @@ namespace UnityEngine
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
         public void Play(bool withChildren = true) { playing = true; startTime = Time.time; }
         public void Stop(bool withChildren = true) { playing = false; }
-        public void Pause(bool withChildren = true) { playing = false; }
     }
 
     public class Light : Behaviour
     {
-        public Color color = Color.white;
         public float intensity = 1f;
         public float range = 10f;
     }
