@@ -27,8 +27,8 @@ static class Program
 			PlayerPrefs.Save();
 			if (EngineHost.QuitRequested) break;
 		}
-		if (EngineHost.QuitRequested) PlayerPrefs.Save();
-		else EngineHost.Quit();
+		// The prefs were saved after the last command; a quit the game did not ask for still tells its scripts.
+		if (!EngineHost.QuitRequested) EngineHost.Quit();
 	}
 }
 

@@ -14,7 +14,6 @@ static partial class Scenes
 			BOX = typeof(BoxCollider2D), RB = typeof(Rigidbody2D), PS = typeof(ParticleSystem);
 		GameObject Go(string name, Transform parent, params Type[] c) => SceneKit.Make(name, parent, c);
 		GameObject Off(string name, Transform parent, params Type[] c) => SceneKit.Hidden(SceneKit.Make(name, parent, c));
-		TextMeshProUGUI Text(string name, Transform parent) => SceneKit.Add<TextMeshProUGUI>(name, parent);
 		GameObject At(GameObject go, float x, float y, string tag = null)
 		{
 			go.transform.localPosition = new Vector3(x, y);
@@ -38,7 +37,6 @@ static partial class Scenes
 			foreach (var f in fields) SceneKit.Set(o, f.field, f.value);
 		}
 
-		SceneKit.Add<SFXPlayer>("SFXPlayer", null, typeof(AudioSource));
 		AudioSource music = SceneKit.Add<AudioSource>("Music"), rainSFX = SceneKit.Add<AudioSource>("RainSFX");
 		rainSFX.clip = new AudioClip { name = "Rain" };
 		Light[] lights = Enumerable.Range(1, 4).Select(i => SceneKit.Add<Light>("Light" + i)).ToArray();
@@ -47,59 +45,60 @@ static partial class Scenes
 		GameObject canvasGo = Go("MainCanvas", null, typeof(Canvas), typeof(RectTransform));
 		canvasGo.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1920);
 		Transform canvas = canvasGo.transform;
+		SceneKit.Shared(canvas);
 		Canvas scoreCanvas = SceneKit.Add<Canvas>("ScoreCanvas");
-		TextMeshProUGUI score = Text("Score", scoreCanvas.transform);
+		TextMeshProUGUI score = SceneKit.Label("Score", scoreCanvas.transform);
 		GameObject abovePanel = Go("AbovePanel", scoreCanvas.transform);
-		TextMeshProUGUI levelGame = Text("LevelGame", abovePanel.transform);
+		TextMeshProUGUI levelGame = SceneKit.Label("LevelGame", abovePanel.transform);
 
 		GameObject title = Go("Title", canvas);
 		SceneKit.Kids(Go("Logo", title.transform).transform, 2, "LogoPart", IMG);
 		GameObject instruction = Go("Instruction", canvas);
-		TextMeshProUGUI instruction1 = Text("Instruction1", instruction.transform), instruction2 = Text("Instruction2", instruction.transform);
+		TextMeshProUGUI instruction1 = SceneKit.Label("Instruction1", instruction.transform), instruction2 = SceneKit.Label("Instruction2", instruction.transform);
 		instruction1.text = "Tap to start";
 
 		GameObject gameUI = Off("GameUI", canvas);
 		GameObject starUIHolder = Go("StarUIHolder", gameUI.transform);
 		GameObject[] starsUI = SceneKit.Kids(starUIHolder.transform, 3, "StarUI", IMG);
 		foreach (GameObject s in starsUI) s.SetActive(false);
-		TextMeshProUGUI coin = Text("Coin", gameUI.transform), addAmount = Text("AddAmount", gameUI.transform);
+		TextMeshProUGUI coin = SceneKit.Label("Coin", gameUI.transform), addAmount = SceneKit.Label("AddAmount", gameUI.transform);
 
 		GameObject tutorialUI = Off("Tutorial", canvas);
 		GameObject[] hints = SceneKit.Kids(tutorialUI.transform, 5, "Hint", IMG);
 		foreach (GameObject h in hints.Skip(2)) h.SetActive(false);
 		GameObject continueTutorial = Off("ContinueTutorial", tutorialUI.transform);
-		Text("ContinueText", continueTutorial.transform);
+		SceneKit.Label("ContinueText", continueTutorial.transform);
 
 		GameObject pauseUI = Off("Pause", canvas);
-		Text("PauseTitle", pauseUI.transform).text = "PAUSED";
+		SceneKit.Label("PauseTitle", pauseUI.transform, "PAUSED");
 		GameObject boostInstruction = Off("BoostInstruction", canvas);
 
 		GameObject result = Off("Result", canvas);
 		Transform res = result.transform;
 		GameObject resultStory = Go("ResultStory", res), resultEndless = Off("ResultEndless", res);
-		TextMeshProUGUI levelResult = Text("LevelResult", resultStory.transform);
+		TextMeshProUGUI levelResult = SceneKit.Label("LevelResult", resultStory.transform);
 		GameObject[] stars = SceneKit.Kids(resultStory.transform, 3, "Star", IMG);
 		foreach (GameObject s in stars) s.SetActive(false);
-		TextMeshProUGUI scoreResult = Text("ScoreResult", resultEndless.transform), hiScoreResult = Text("HiScoreResult", resultEndless.transform);
+		TextMeshProUGUI scoreResult = SceneKit.Label("ScoreResult", resultEndless.transform), hiScoreResult = SceneKit.Label("HiScoreResult", resultEndless.transform);
 		GameObject win = Off("Win", res), lose = Off("Lose", res);
 		GameObject rewardBtn = Off("RewardAdButton", win.transform), rewardBonusBtn = Off("RewardBonusAdButton", win.transform);
 		GameObject unlockBird = Off("UnlockBird", win.transform);
 		Image birdImage = SceneKit.Add<Image>("BirdImage", unlockBird.transform);
 		GameObject rewardCoin = Off("RewardCoin", win.transform);
 		Go("ClaimButton", rewardCoin.transform, IMG); Go("CoinIcon", rewardCoin.transform, IMG);
-		Text("SpinCoinText", rewardCoin.transform).text = "+1 spin coin";
-		TextMeshProUGUI replay = Text("ReplayText", lose.transform);
+		SceneKit.Label("SpinCoinText", rewardCoin.transform, "+1 spin coin");
+		TextMeshProUGUI replay = SceneKit.Label("ReplayText", lose.transform);
 		GameObject retryAd = Off("RetryAdButton", lose.transform);
 		// Button captions, so that `show` tells which result buttons are up.
 		foreach (var (parent, n, caption) in new[] { (win, "NextButton", "Next"), (rewardBtn, "RewardAdText", "Watch ad: gems <sprite=2>"),
 			(rewardBonusBtn, "RewardBonusAdText", "Watch ad: 3-star bonus <sprite=2>"), (lose, "ContinueButton", "Continue 100<sprite=2>"),
 			(retryAd, "RetryAdText", "Watch ad: +4<sprite=4>"), (result, "HomeButton", "Home"),
 			(unlockBird, "UnlockBirdText", "New bird rescued!") })
-			Text(n, parent.transform).text = caption;
-		TextMeshProUGUI totalCoinResult = Text("TotalCoinResult", res), earnedCoinResult = Text("EarnedCoinResult", res),
-			gameOverResult = Text("GameOverResult", res), bonusEnergy = Text("BonusEnergy", res), bonusGem = Text("BonusGem", res);
+			SceneKit.Label(n, parent.transform, caption);
+		TextMeshProUGUI totalCoinResult = SceneKit.Label("TotalCoinResult", res), earnedCoinResult = SceneKit.Label("EarnedCoinResult", res),
+			gameOverResult = SceneKit.Label("GameOverResult", res), bonusEnergy = SceneKit.Label("BonusEnergy", res), bonusGem = SceneKit.Label("BonusGem", res);
 		GameObject ratePanel = Off("RatePanel", res, ANI);
-		Text("RateText", ratePanel.transform).text = "Rate us: 50 gems and 2 energy";
+		SceneKit.Label("RateText", ratePanel.transform, "Rate us: 50 gems and 2 energy");
 		GameObject watchAdPanel = Off("WatchAdPanel", res);
 		GameObject fireWork = Off("FireWork", res, PS);
 		ParticleSystem[] blowPS = SceneKit.Kids(res, 3, "StarBlow", PS).Select(g => g.GetComponent<ParticleSystem>()).ToArray();
@@ -108,18 +107,16 @@ static partial class Scenes
 		Image black = Off("Black", canvas, IMG).GetComponent<Image>(), black2 = Off("Black2", canvas, IMG).GetComponent<Image>(),
 			white = Off("White", canvas, IMG).GetComponent<Image>();
 
-		MessageDialog dialog = SceneKit.Add<MessageDialog>("MessageDialog", canvas);
-		Set(dialog, ("text", Text("MessageText", dialog.transform)), ("title", Text("MessageTitle", dialog.transform)));
 		OfferManager offer = SceneKit.Add<OfferManager>("OfferManager", canvas);
 		GameObject offerPanel = Off("OfferPanel", offer.transform);
-		Set(offer, ("offerBtn", Off("OfferButton", offer.transform, IMG)), ("offerPanel", offerPanel), ("messageText", Text("OfferText", offerPanel.transform)));
+		Set(offer, ("offerBtn", Off("OfferButton", offer.transform, IMG)), ("offerPanel", offerPanel), ("messageText", SceneKit.Label("OfferText", offerPanel.transform)));
 
 		EnergyManager energy = SceneKit.Add<EnergyManager>("EnergyManager");
 		GameObject energyMenu = Off("EnergyUpgrade", energyBar.transform);
-		Set(energy, ("barText", Text("EnergyText", energyBar.transform)), ("timerText", Text("EnergyTimer", energyBar.transform)),
-			("notifyText", Text("EnergyNotify", energyBar.transform)), ("heartImg", Off("EnergyHeart", energyBar.transform, IMG).GetComponent<Image>()),
-			("hearts", Off("Hearts", energyBar.transform)), ("currentMaxEnergyText", Text("MaxEnergyText", energyMenu.transform)),
-			("upgradeAmountText", Text("UpgradeAmountText", energyMenu.transform)));
+		Set(energy, ("barText", SceneKit.Label("EnergyText", energyBar.transform)), ("timerText", SceneKit.Label("EnergyTimer", energyBar.transform)),
+			("notifyText", SceneKit.Label("EnergyNotify", energyBar.transform)), ("heartImg", Off("EnergyHeart", energyBar.transform, IMG).GetComponent<Image>()),
+			("hearts", Off("Hearts", energyBar.transform)), ("currentMaxEnergyText", SceneKit.Label("MaxEnergyText", energyMenu.transform)),
+			("upgradeAmountText", SceneKit.Label("UpgradeAmountText", energyMenu.transform)));
 		SceneKit.Get<TextMeshProUGUI>(energy, "notifyText").gameObject.SetActive(false);
 
 		// Camera: holder -> CameraFlow -> main camera with shake; walls ride with the camera; spikes below it.

@@ -10,7 +10,6 @@ static partial class Scenes
 {
 	public static void Menu()
 	{
-		TextMeshProUGUI Label(string name, Transform parent, string text = "") { var t = Add<TextMeshProUGUI>(name, parent); t.text = text; return t; }
 		T Off<T>(T c) where T : Component { c.gameObject.SetActive(false); return c; }
 		GameObject Panel(string name, Transform parent, params Type[] c) => Hidden(Make(name, parent, c.Prepend(typeof(Animator)).ToArray()));
 		Image[] Images(Transform parent, int n, string name) => Kids(parent, n, name, typeof(Image)).Select(g => g.GetComponent<Image>()).ToArray();
@@ -23,10 +22,7 @@ static partial class Scenes
 		}
 
 		// Made first: their Start runs before MenuController's, which shows messages and pays energy.
-		Add<SFXPlayer>("SFXPlayer", null, typeof(AudioSource));
-		MessageDialog dialog = Add<MessageDialog>("MessageDialog");
-		dialog.title = Label("Title", dialog.transform);
-		dialog.text = Label("Text", dialog.transform);
+		Shared();
 		Transform ui = Make("Canvas").transform;
 		Transform main = Make("MenuUI", ui).transform;
 

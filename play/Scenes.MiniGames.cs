@@ -9,12 +9,12 @@ static partial class Scenes
 {
 	public static void MiniGame_TheDefender()
 	{
-		MiniGameShared();
+		Shared();
 		Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
 		var gc = Add<MiniGameEagleAttack_GameController>("GameController");
 		MiniScreens(gc);
 		MiniField(gc, "buttonPanel");
-		Set(gc, "bestResultText", MiniLabel("BestResult", Get<GameObject>(gc, "resultUI").transform));
+		Set(gc, "bestResultText", Label("BestResult", Get<GameObject>(gc, "resultUI").transform));
 		Set(gc, "birdGroup", Hidden(Make("birdGroup")).transform);
 		Set(gc, "flash", Hidden(Make("flash", null, typeof(Image))).GetComponent<Image>());
 		Set(gc, "birdNest", Make("birdNest", null, typeof(Animator)).transform);
@@ -50,7 +50,7 @@ static partial class Scenes
 
 	public static void MiniGame_FlappyDunk()
 	{
-		MiniGameShared();
+		Shared();
 		var cam = Add<MiniGame_FlappyDunk_CameraFlow>("CameraFlow");
 		GameObject view = Make("Main Camera", cam.transform, typeof(Camera), typeof(CameraShake));
 		view.tag = "MainCamera";
@@ -81,12 +81,12 @@ static partial class Scenes
 	{
 		Transform game = Make("GameUI").transform;
 		Set(gc, "gameUI", game.gameObject);
-		Set(gc, "scoreText", MiniLabel("Score", game));
-		Set(gc, "bestText", MiniLabel("Best", game));
-		MiniLabel("Paused", MiniField(gc, "pauseUI"), "PAUSED");
+		Set(gc, "scoreText", Label("Score", game));
+		Set(gc, "bestText", Label("Best", game));
+		Label("Paused", MiniField(gc, "pauseUI"), "PAUSED");
 		Transform result = MiniField(gc, "resultUI");
-		MiniLabel("Result", result, "GAME OVER");
-		MiniLabel("Reward", MiniField(gc, "rewardUI", result), "Claim +2 energy");
+		Label("Result", result, "GAME OVER");
+		Label("Reward", MiniField(gc, "rewardUI", result), "Claim +2 energy");
 	}
 
 	static Transform MiniField(MonoBehaviour gc, string name, Transform parent = null)
@@ -94,21 +94,5 @@ static partial class Scenes
 		GameObject go = Hidden(Make(name, parent));
 		Set(gc, name, go);
 		return go.transform;
-	}
-
-	static TextMeshProUGUI MiniLabel(string name, Transform parent, string text = "")
-	{
-		var t = Add<TextMeshProUGUI>(name, parent);
-		t.text = text;
-		return t;
-	}
-
-	// Made first, so their Start runs before the game's.
-	static void MiniGameShared()
-	{
-		Make("SFXPlayer", null, typeof(AudioSource), typeof(SFXPlayer));
-		var dialog = Add<MessageDialog>("MessageDialog");
-		dialog.title = MiniLabel("Title", dialog.transform);
-		dialog.text = MiniLabel("Text", dialog.transform);
 	}
 }

@@ -29,13 +29,8 @@ static partial class Scenes
 	// The prologue (eight scenes, the first eight children of IntroController) and the chapter intros.
 	public static void Intro()
 	{
-		SFXPlayer sfx = Add<SFXPlayer>("SFXPlayer", null, typeof(AudioSource));
-		Set(sfx, "audio", sfx.GetComponent<AudioSource>());
-
 		Transform canvas = Make("Canvas", null, typeof(Canvas)).transform;
-		GameObject dialog = Make("MessageDialog", canvas, typeof(MessageDialog));
-		dialog.GetComponent<MessageDialog>().title = Add<TextMeshProUGUI>("Title", dialog.transform);
-		dialog.GetComponent<MessageDialog>().text = Add<TextMeshProUGUI>("Text", dialog.transform);
+		Shared(canvas);
 
 		IntroController intro = Add<IntroController>("IntroController");
 		Transform root = intro.transform;
@@ -43,8 +38,7 @@ static partial class Scenes
 
 		GameObject story = Hidden(Make("StoryPanel", canvas));
 		GameObject start = Hidden(Make("StartButton", canvas));
-		GameObject tap = Make("TapText", canvas, typeof(TextMeshProUGUI));
-		tap.GetComponent<TextMeshProUGUI>().text = "Tap!";
+		GameObject tap = Label("TapText", canvas, "Tap!").gameObject;
 		Set(intro, "storyPanel", story);
 		Set(intro, "storyText", Add<TextMeshProUGUI>("StoryText", story.transform));
 		Set(intro, "nextBtn", Hidden(Make("NextButton", story.transform)));
