@@ -42,7 +42,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-        internal static readonly List<(Object obj, double at)> timedDestroys = new List<(Object, double)>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -118,8 +117,6 @@ namespace UnityEngine
                 RunInvokes();
                 SendAll("LateUpdate");
                 RunCoroutines(Wait.EndOfFrame);
-                for (int i = timedDestroys.Count - 1; i >= 0; i--)
-                    if (timedDestroys[i].at <= Time.t) { pendingDestroys.Add(timedDestroys[i].obj); timedDestroys.RemoveAt(i); }
                 FlushDestroys();
                 Input.EndFrame();
             }
@@ -157,7 +154,6 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             invokes.Clear();
-            timedDestroys.Clear();
             pendingDestroys.Clear();
             asyncLoads.Clear();
             pendingLoad = null;
@@ -404,11 +400,10 @@ namespace UnityEngine
             invokes.RemoveAll(x => x.cancelled);
         }
 
-        internal static void Destroy(Object o, float t)
+        internal static void Destroy(Object o)
         {
             if (o is null || o.destroyed) return;
-            if (t > 0) timedDestroys.Add((o, Time.t + t));
-            else if (inFrame || loading) { if (!pendingDestroys.Contains(o)) pendingDestroys.Add(o); }
+            if (inFrame || loading) { if (!pendingDestroys.Contains(o)) pendingDestroys.Add(o); }
             else DestroyNow(o, true);
         }
 
@@ -502,7 +497,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static void Destroy(Object obj) => EngineHost.Destroy(obj, 0f);
+        public static void Destroy(Object obj) => EngineHost.Destroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
