@@ -4,8 +4,9 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// One pending offer ("energy", "coin" or "rate") behind the menu's offer button. Taking an energy
-/// or coin offer opens the matching reward ad and stores the time MenuController checks (30 minutes).
+/// One pending offer ("energy", "coin" or "rate") behind the offer button of the Menu or the Game. Taking
+/// an energy or coin offer opens the matching reward ad (in the Game, where there is no menu, Support's
+/// energy ad) and stores the time MenuController checks (30 minutes).
 /// </summary>
 public class OfferManager : MonoBehaviour
 {
@@ -79,7 +80,10 @@ public class OfferManager : MonoBehaviour
         if (type == "energy")
         {
             PlayerPrefs.SetString("LastTimeClickOfferEnergy", System.DateTime.Now.ToString());
-            MenuController.Instance.OpenRewardEnergyAd();
+            if (MenuController.Instance != null)
+                MenuController.Instance.OpenRewardEnergyAd();
+            else
+                Support.Instance.ShowRewardedAd("REWARD_ENERGY_PANEL3");
         }
         else if (type == "coin")
         {

@@ -94,7 +94,12 @@ public class Support : MonoBehaviour, IStoreListener {
 				GameController.Instance.OnReward();
 				break;
 			case "REWARD_ENERGY_PANEL3":
-				MenuController.Instance.OnRewardEnergy();
+				if (MenuController.Instance != null) {
+					MenuController.Instance.OnRewardEnergy();
+				}
+				else {
+					EnergyManager.Instance.EnergyRefill(5);
+				}
 				break;
 			case "REWARD_COIN_PANEL3":
 				MenuController.Instance.OnRewardCoinAd();

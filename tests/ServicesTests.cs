@@ -52,6 +52,7 @@ public class ServicesTests : TestKit
 	[InlineData("Game", -1, "", "GameController RetryAdClick", "CurrentEnergy=4")]
 	[InlineData("Game", -1, "", "GameController GetRewardClick 25", "Coin=25")]
 	[InlineData("Menu", -1, "", "MenuController OpenRewardEnergyAd", "CurrentEnergy=5")]
+	[InlineData("Game", -1, "GameController RetryClick", "OfferManager OnClickOffer", "CurrentEnergy=5")]
 	[InlineData("Menu", -1, "", "MenuController OpenRewardCoinAd", "Coin=20")]
 	[InlineData("Menu", 1, "", "StoreController OpenAd", "Coin=20")]
 	[InlineData("MiniGame_TheDefender", -1, "MiniGameEagleAttack_GameController GameOver", "MiniGameEagleAttack_GameController ContinueClick", "-GAME OVER")]
