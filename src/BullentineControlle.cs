@@ -136,6 +136,7 @@ public class BullentineControlle : MonoBehaviour
         today = System.DateTime.Today.AddHours(24);
         PlayerPrefs.SetString("TodayReward", today.ToString());
         dayInARow = 0;
+        PlayerPrefs.SetInt("DayInARow", dayInARow);
         SetTimer();
         for (int i = 0; i < days.Length; i++)
         {

@@ -164,7 +164,7 @@ public class MenuController : MonoBehaviour {
             ////////////////// endless mode //////////////////
             int mode = PlayerPrefs.GetInt("Mode", 0);
             currentPage = PlayerPrefs.GetInt("LastEndlessMode", 0);
-            bestScoreEndlessBoard.text = "<size=40>Best <size=55><color=#DE8A00FF>" + PlayerPrefs.GetInt("BestEndless"+ 0);
+            bestScoreEndlessBoard.text = "<size=40>Best <size=55><color=#DE8A00FF>" + PlayerPrefs.GetInt("BestEndless"+ currentPage);
 
             if (PlayerPrefs.GetInt("ModeEndless1", 0) == 1)
             {
@@ -740,9 +740,8 @@ public class MenuController : MonoBehaviour {
 			return;
 		}
 		isStarting = true;
-		// If endless mode 1 is locked, this returns with isStarting still true, so later starts
-		// from this menu are blocked as well.
 		if (PlayerPrefs.GetInt ("ModeEndless1", 0) == 0) {
+			isStarting = false;
 			return;
 		}
 		if (!EnergyManager.Instance.DecreaseEnergy (1)) {

@@ -712,7 +712,10 @@ public class PlayerController : MonoBehaviour
         }
         sr.enabled = true;
         isProtected = false;
-        BlockGenerator.Instance.ResetAllBlock();
+        if (mode != -1)
+        {
+            BlockGenerator.Instance.ResetAllBlock();
+        }
 
     }
 

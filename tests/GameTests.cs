@@ -257,6 +257,7 @@ public class GameTests : TestKit
 		Assert.False(Result.activeSelf);
 		Cmd("contact PlayerController Booster");
 		Assert.True(BlockGenerator.Instance.isBoosting);
+		EngineHost.Run(9);
 		NoErrors();
 	}
 

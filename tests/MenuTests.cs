@@ -86,11 +86,13 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J14: the level popup's Play spends 1 energy and loads the Game at that level.
+	// J14: the level popup's Play spends 1 energy and loads the Game at that level, also after a locked endless Play.
 	[Fact]
 	public void StoryLevelStarts()
 	{
 		Menu();
+		Cmd("send MenuController StartGame");
+		Cmd("send LevelInfo Play");
 		Cmd("send GameObject@LevelSelector SetActive true");
 		Cmd("send MenuController StartStoryMode 1-1");
 		Assert.Contains("Title: <size=70>Chapter 1\\n<size=40>Level 2", Cmd("show"));
@@ -144,6 +146,15 @@ public class MenuTests : TestKit
 		Cmd("send LevelInfo Play");
 		RunUntilScene("Game", 4);
 		Assert.Equal((1, 14), (Int("Mode"), Int("CurrentEnergy")));
+		NoErrors();
+	}
+
+	// The endless board shows the best of the mode the strip opens on.
+	[Fact]
+	public void EndlessBoardShowsTheOpenMode()
+	{
+		Menu(("ModeEndless1", 1), ("LastEndlessMode", 1), ("BestEndless0", 12), ("BestEndless1", 34));
+		Assert.Contains("EndlessBest: <size=40>Best <size=55><color=#DE8A00FF>34", Cmd("show"));
 		NoErrors();
 	}
 
@@ -231,12 +242,14 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// A missed day restarts the streak: the claim pays day 1's prize.
+	// A missed day restarts the streak, saved at once: the claim pays day 1's prize.
 	[Fact]
 	public void MissedDayRestartsStreak()
 	{
 		Menu(("DayInARow", 3), ("TodayReward", DateTime.Today.AddDays(-2).ToString()));
 		Cmd("send GameObject@DailyReward SetActive true");
+		EngineHost.Frame();
+		Assert.Equal(0, Int("DayInARow"));
 		Cmd("send BullentineControlle Claim");
 		Assert.Equal((20, 1), (Int("Coin"), Int("DayInARow")));
 		NoErrors();
