@@ -184,15 +184,22 @@ public static class Host
 		Component target = Find(a[1], out string why);
 		if (target == null) return why;
 		string reply = "";
+		string name = rest.Count > 0 ? string.Join(" ", rest) : a[2];
 		InFrame(() =>
 		{
-			// The touching object sits under a holder, as a level's pieces do.
-			GameObject holder = new GameObject("Contact");
-			GameObject other = new GameObject(rest.Count > 0 ? string.Join(" ", rest) : a[2]) { tag = a[2] };
-			other.transform.SetParent(holder.transform);
-			other.transform.position = target.transform.position;
-			BoxCollider2D col = other.AddComponent<BoxCollider2D>();
-			col.isTrigger = mode != "collision";
+			// The active object of that name and tag touches, such as a fired ball; else a new one under a holder, as a
+			// level's pieces sit.
+			Collider2D col = UnityEngine.Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.name == name && c.CompareTag(a[2]) && c.gameObject != target.gameObject);
+			GameObject holder = null;
+			if (col == null)
+			{
+				holder = new GameObject("Contact");
+				GameObject other = new GameObject(name) { tag = a[2] };
+				other.transform.SetParent(holder.transform);
+				other.transform.position = target.transform.position;
+				col = other.AddComponent<BoxCollider2D>();
+				col.isTrigger = mode != "collision";
+			}
 			Collision2D hit = new Collision2D(col, target.GetComponent<Collider2D>());
 			var sent = new List<string>();
 			foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
@@ -200,7 +207,7 @@ public static class Host
 				if (mode != "collision" && Deliver(mb, mode == "exit" ? "OnTriggerExit2D" : "OnTriggerEnter2D", typeof(Collider2D), col)) sent.Add(mb.GetType().Name);
 				if (mode != "trigger" && Deliver(mb, mode == "exit" ? "OnCollisionExit2D" : "OnCollisionEnter2D", typeof(Collision2D), hit)) sent.Add(mb.GetType().Name);
 			}
-			UnityEngine.Object.Destroy(holder);
+			if (holder != null) UnityEngine.Object.Destroy(holder);
 			if (sent.Count == 0) reply = "no script on " + target.name + " takes the " + mode + " contact";
 		});
 		return reply;

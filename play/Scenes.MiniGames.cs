@@ -30,6 +30,14 @@ static partial class Scenes
 				b.SetActive(false);
 			}
 		Set(launcher, "ballHolder", balls);
+		// The barrel sits on the launcher pointing up (its right axis is the barrel), with the element icon and lights.
+		Transform barrel = Make("barrel", launcher.transform).transform, top = Make("elementTop", launcher.transform).transform;
+		barrel.localEulerAngles = new Vector3(0, 0, 90);
+		Set(launcher, "launcherTransforms", barrel);
+		Set(launcher, "elementTop", top);
+		Set(launcher, "currentElement", Add<SpriteRenderer>("currentElement", top));
+		Set(launcher, "lightLauncherSR", Add<SpriteRenderer>("light", barrel));
+		Set(launcher, "laserLauncherSR", Add<SpriteRenderer>("laser", barrel));
 		Set(launcher, "elementSprites", new Sprite[3]);
 		Set(launcher, "lightColors", new[] { Color.white, Color.white, Color.white });
 

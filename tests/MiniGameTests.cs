@@ -25,8 +25,9 @@ public class MiniGameTests : TestKit
 		EngineHost.Run(1);
 	}
 
-	// J26: a hit scores and saves the best; an eagle through shows the result; continue clears the eagles and the
-	// round goes on; the claim adds 2 energy, kept through retry and paid out by the Menu after home.
+	// J26: a hit scores and saves the best; the hit and the catcher return the fired ball to the pool; an eagle through
+	// shows the result; continue clears the eagles and the round goes on; the claim adds 2 energy, kept through retry
+	// and paid out by the Menu after home.
 	[Fact]
 	public void DefenderScoresContinuesAndPaysTheClaim()
 	{
@@ -34,9 +35,13 @@ public class MiniGameTests : TestKit
 		Cmd("send " + Defender + " ActiveGame");
 		EngineHost.Run(4);
 		Cmd("send MiniGameEagleAttack_Launcher Fire 0");
-		Cmd("contact MiniGame_EagleAttack_EagleController Ball0");
+		Cmd("contact MiniGame_EagleAttack_EagleController Ball0 ball0");
 		Assert.Contains("Score: 1", Cmd("show"));
 		Assert.Equal(1, Int("MiniGameEagleAttack_BestScore"));
+		EngineHost.Run(0.3f);
+		Cmd("send MiniGameEagleAttack_Launcher Fire 0");
+		Cmd("contact BallCatcher Ball0 ball0 exit");
+		Assert.Empty(Object.FindObjectsOfType<MiniGameEagleAttack_Ball>());
 
 		for (int i = 0; i < 40 && !Cmd("show").Contains("Result: GAME OVER"); i++) EngineHost.Run(0.5f);
 		Assert.Contains("Result: GAME OVER", Cmd("show"));
