@@ -516,12 +516,12 @@ public class IntroController : MonoBehaviour {
 		StartCoroutine(FX_ShakingBush());
 	}
 	/// <summary>
-	/// Butterflies are released only once isMorning is true. Before that, a bush tap just shakes
-	/// the bush.
+	/// Butterflies are released once, when isMorning is true. Before that, or once they have flown,
+	/// a bush tap just shakes the bush.
 	/// </summary>
 	IEnumerator FX_ShakingBush(){
 		shakingBush_Ani.SetTrigger("Shake");
-		if(isMorning)
+		if(isMorning && bflyIndex < 5)
 			Scene1_ButterFly();
 
 		SFXPlayer.Instance.PlaySFX(bushSFX,0.6f);

@@ -125,8 +125,8 @@ public class MenuController : MonoBehaviour {
     private Vector3 firstPos, lastPos;
 
 	/// <summary>
-	/// All startup runs in a single try block. If any step throws, the whole menu object is
-	/// deactivated.
+	/// All startup runs in a single try block. If any step throws, the error is logged and the
+	/// steps after it are skipped.
 	/// </summary>
 	void Start () {
 		Instance = this;
@@ -264,9 +264,9 @@ public class MenuController : MonoBehaviour {
                 PlayerPrefs.SetInt("EagleAppear", PlayerPrefs.GetInt("EagleAppear", 0) + 1);
             }
 		}
-		catch
+		catch (Exception e)
 		{
-			gameObject.SetActive(false);
+			UnityEngine.Debug.LogError(e);
 		}
     }
 
@@ -995,21 +995,19 @@ public class MenuController : MonoBehaviour {
     }
 
     /// <summary>
-    /// When the game resumes while a rate panel is showing, the time away decides the reward. Under
-    /// 6 seconds since OpenRate only shows a message. A longer absence grants 50 coins and 3 energy
-    /// and sets Rate to 1, which stops further rate offers.
+    /// When the game resumes while a rate panel is showing after OpenRate, the time away decides the
+    /// reward. Under 6 seconds since OpenRate only shows a message. A longer absence grants 50 coins
+    /// and 3 energy and sets Rate to 1, which stops further rate offers.
     /// </summary>
     void OnApplicationPause(bool pause)
     {
-        if (rateUI.activeSelf || rateUI2.activeSelf)
+        if ((rateUI.activeSelf || rateUI2.activeSelf) && openRateTime != default(DateTime))
         {
             if (pause == true)//pause when gone to another resource
             {
             }
             else
             {
-                // openRateTime keeps its default value if OpenRate was never called, so the
-                // elapsed time is then very large and takes the reward branch.
                 if (DateTime.Now.Subtract(openRateTime).TotalSeconds < 6)
                 {
                     MessageDialog.Instance.ShowMessage("Hmm, did you really do it??\n\nreward: <size=100>50<sprite=2></size> <size=70>+ <size=100>3<sprite=4></size>");

@@ -61,7 +61,8 @@ public class MessageDialog : MonoBehaviour
     }
     public void Hide()
     {
-        // Hide always restores time scale, which also undoes any pause set by ShowMessagePause.
+        // Hide always restores time scale and cancels a pause that ShowMessagePause has not set yet.
+        CancelInvoke("Pause");
         Time.timeScale = 1;
         isShowing = false;
         gameObject.SetActive(false);

@@ -181,6 +181,7 @@ public class Selector : MonoBehaviour
 	void OnDisable()
 	{
 		container.localPosition = Vector3.zero;
+		isChanging = false;
 	}
 
 	void Close()

@@ -789,6 +789,11 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) =>
             EngineHost.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.t + time });
+
+        public void CancelInvoke(string methodName)
+        {
+            foreach (var e in EngineHost.invokes) if (e.owner == (object)this && e.method == methodName) e.cancelled = true;
+        }
     }
 
     public class Transform : Component, IEnumerable

@@ -160,7 +160,8 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J9: escape pauses ("PAUSED", time frozen), Unpause resumes; the first-level hints Tut1-Tut3 freeze time until continued.
+	// J9: escape pauses ("PAUSED", time frozen), Unpause resumes; a pause message closed at once leaves time running;
+	// the first-level hints Tut1-Tut3 freeze time until continued.
 	[Fact]
 	public void PauseAndTutorial()
 	{
@@ -170,6 +171,10 @@ public class GameTests : TestKit
 		Assert.Equal(0, Time.timeScale);
 		Cmd("send GameController UnpauseClick");
 		Assert.False(GameController.Instance.pauseUI.gameObject.activeSelf);
+		Assert.Equal(1, Time.timeScale);
+		Cmd("send MessageDialog ShowMessagePause Paused");
+		Cmd("send MessageDialog Hide");
+		EngineHost.Run(0.5f);
 		Assert.Equal(1, Time.timeScale);
 
 		Transform tutorial = GameController.Instance.pauseUI.parent.Find("Tutorial"), cam = CameraFlow.Instance.transform;

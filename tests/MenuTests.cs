@@ -86,6 +86,15 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
+	// A startup step that throws (a daily-reward date saved in another format) is logged, and the menu stays in use.
+	[Fact]
+	public void StartupErrorKeepsMenu()
+	{
+		Menu(("TodayReward", "31.12.2026 00:00:00"));
+		Assert.True(MenuController.Instance.gameObject.activeSelf);
+		Assert.Contains(EngineHost.Output, l => l.Contains("FormatException"));
+	}
+
 	// J14: the level popup's Play spends 1 energy and loads the Game at that level, also after a locked endless Play.
 	[Fact]
 	public void StoryLevelStarts()
@@ -207,7 +216,8 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J20: a rescued bird bought with gems and chosen; not rescued or short of gems gives a message.
+	// J20: a rescued bird bought with gems and chosen, the page slides again after closing mid-slide; not rescued or short
+	// of gems gives a message.
 	[Fact]
 	public void Birds()
 	{
@@ -218,6 +228,12 @@ public class MenuTests : TestKit
 		Assert.False(Selector.Instance.holder.GetChild(1).GetChild(2).gameObject.activeSelf);
 		Cmd("send Selector Select 1");
 		Assert.Equal((1, 1), (Int("PlayerIndex"), Int("EndlessPlayerIndex")));
+		Cmd("send Selector Next");
+		Cmd("send Selector Close");
+		Cmd("send Selector Open");
+		Cmd("send Selector Next");
+		EngineHost.Run(1);
+		Assert.Equal(-767, Selector.Instance.container.localPosition.x);
 		Cmd("send Selector Buy 2");
 		Assert.Equal("<size=50>This bird hasn't been unlocked yet", Dialog());
 		Cmd("send Selector Buy 3");
@@ -337,12 +353,16 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// Rate: back within 6 s of OpenRate only a message; later 50 gems, 3 energy past the cap, Rate=1 and the panel closes.
+	// Rate: back without OpenRate nothing; back within 6 s of OpenRate only a message; later 50 gems, 3 energy past
+	// the cap, Rate=1 and the panel closes.
 	[Fact]
 	public void RateRewardNeedsSixSecondsAway()
 	{
 		Menu();
 		Cmd("send GameObject@RateUI SetActive true");
+		Cmd("pause");
+		Cmd("resume");
+		Assert.Equal(("", 0, 0), (Dialog(), Int("Coin"), Int("Rate")));
 		Cmd("send MenuController OpenRate");
 		Assert.Contains("OpenURL: " + Support.Instance.link_ANDROID, EngineHost.Output);
 		Cmd("pause");
