@@ -156,8 +156,10 @@ public class AdsManager : MonoBehaviour {
 
 	private void Interstitial_OnAdClosed(object sender, System.EventArgs e) {
 		Debug.Log("ON INTERAD CLOSE");
-		// Reloads after closing so the next ShowIntersititalAd call has an ad ready.
-		LoadInterstitialAd();
+		// An interstitial is single use: destroys the shown one and loads a new one so the next
+		// ShowIntersititalAd call has an ad ready.
+		interstitial.Destroy();
+		RequestInterstitialAd();
 	}
 
 	private void Interstitial_OnAdLoaded(object sender, System.EventArgs e) {

@@ -88,6 +88,8 @@ public class CheckInternet : MonoBehaviour
                 isDone = true;
                 action(false);
             }
+            backUpWWW.Dispose();
         }
+        www.Dispose();
     }
 }

@@ -24,6 +24,7 @@ public class DateTime2 : MonoBehaviour
 		WWW www = new WWW("http://time.example/gettime.php");
 		yield return www;
 		Debug.Log(www.bytesDownloaded + "   " + www.text + "  " + DateTime.Now);
+		www.Dispose();
 		DateTime onlineTime = new DateTime();
 
 	}

@@ -37,7 +37,10 @@ public class SFXPlayer : MonoBehaviour {
     {
 		if (audio == null)
 			audio = GetComponent<AudioSource> ();
-		audio.loop = isLooped;
+		// PlayOneShot ignores loop, and the shared source's loop belongs to the music, so a non-looped
+		// effect leaves it as it is.
+		if (isLooped)
+			audio.loop = isLooped;
         audio.PlayOneShot(clip);
     }
 
@@ -55,6 +58,8 @@ public class SFXPlayer : MonoBehaviour {
 
     public void Stop()
     {
+		if (audio == null)
+			audio = GetComponent<AudioSource> ();
         StartCoroutine(StopMusic());
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for AdMob (GoogleMobileAds.Api): a banner loads and keeps a shown/hidden flag; an interstitial loads and closes when shown.
+// Stand-in for AdMob (GoogleMobileAds.Api): a banner loads and keeps a shown/hidden flag; an interstitial loads and closes when shown, and is single use: once shown or destroyed it loads no more, so each ad needs a new one.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -53,7 +53,7 @@ namespace GoogleMobileAds.Api
 		// How many interstitials were shown in this run.
 		public static int ShownCount { get; set; }
 
-		bool loaded;
+		bool loaded, used;
 
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -63,6 +63,12 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
+			if (used)
+			{
+				if (OnAdFailedToLoad != null)
+					OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
+				return;
+			}
 			loaded = true;
 			if (OnAdLoaded != null)
 				OnAdLoaded(this, EventArgs.Empty);
@@ -75,10 +81,13 @@ namespace GoogleMobileAds.Api
 			if (!loaded)
 				return;
 			loaded = false;
+			used = true;
 			ShownCount++;
 			UnityEngine.Debug.Log("ADMOB INTERSTITIAL SHOWN");
 			if (OnAdClosed != null)
 				OnAdClosed(this, EventArgs.Empty);
 		}
+
+		public void Destroy() { loaded = false; used = true; }
 	}
 }

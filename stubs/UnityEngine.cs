@@ -1226,6 +1226,7 @@ namespace UnityEngine
         public int bytesDownloaded => done ? data.Length : 0;
         public string text => done ? Encoding.UTF8.GetString(data) : "";
         public override bool keepWaiting => !done;
+        public void Dispose() { }
     }
 
     // ---- attributes ----

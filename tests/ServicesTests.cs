@@ -33,17 +33,20 @@ public class ServicesTests : TestKit
 		Assert.Equal(ads == 0, BannerView.Last != before && BannerView.Last.IsShown);
 	}
 
-	// J28: an interstitial shows once the rounds (retries) pass InterstitialAdCount of the phase.
+	// J28: an interstitial shows each time the rounds (retries) pass InterstitialAdCount of the phase (a new one after the first).
 	[Fact]
 	public void InterstitialAfterRounds()
 	{
 		BootTo("Game", ("Tutorial", 1), ("MenuTutorial", 1), ("InterstitialAdCount1", 1));
-		Cmd("send GameController RetryClick");
-		EngineHost.Run(1);
-		Assert.Equal(0, InterstitialAd.ShownCount);
-		Cmd("send GameController RetryClick");
-		EngineHost.Run(1);
-		Assert.Equal(1, InterstitialAd.ShownCount);
+		for (int shown = 0; shown < 2; shown++)
+		{
+			Cmd("send GameController RetryClick");
+			EngineHost.Run(1);
+			Assert.Equal(shown, InterstitialAd.ShownCount);
+			Cmd("send GameController RetryClick");
+			EngineHost.Run(1);
+			Assert.Equal(shown + 1, InterstitialAd.ShownCount);
+		}
 		NoErrors();
 	}
 
