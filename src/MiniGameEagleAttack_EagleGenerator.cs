@@ -81,14 +81,14 @@ public class MiniGameEagleAttack_EagleGenerator : MonoBehaviour
         if (mirrorPos != 1000) rand = mirrorPos;
         float chance = Random.Range(0f, 1f);
         float extraSpeed = 0;
-        if (chance > 0.8f)
-        {
-            extraSpeed = 0.01f;
-        }
-        else if (chance > 0.85f)
+        if (chance > 0.85f)
         {
             timer += 0.5f;
             StartCoroutine(DelayGenerate(-rand));
+        }
+        else if (chance > 0.8f)
+        {
+            extraSpeed = 0.01f;
         }
         int numbBird = 0;
         // The 26th spawn is always a group of three birds, and the next spawn is delayed by 2

@@ -220,11 +220,11 @@ public class MiniGameEagleAttack_Launcher : MonoBehaviour
                         // new direction target
                         Vector3 newDir = new Vector3(-lastPos.x + firstPos.x, -lastPos.y + firstPos.y);
 
-                        // calculate angle
-                        direction.z = Vector3.Angle(oy, newDir);
-
                         // Drags above the barrel are ignored, so the launcher cannot aim downward.
                         if (firstPos.y < lastPos.y) continue;
+
+                        // calculate angle
+                        direction.z = Vector3.Angle(oy, newDir);
                         if (firstPos.x > lastPos.x)
                         {
                             direction.z = -direction.z;

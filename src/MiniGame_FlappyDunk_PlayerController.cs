@@ -210,7 +210,7 @@ public class MiniGame_FlappyDunk_PlayerController : MonoBehaviour {
 		// Alternates flap and normal sprites, four steps of 0.1 s each.
 		for (int i = 0; i < 4; i++) {
 			if (!isActivated) {
-				yield break;
+				break;
 			}
 			if (i % 2 == 0) {
 				sr.sprite = flapSprite;

@@ -1,5 +1,7 @@
 // J26 The Defender and J27 Flappy Dunk, played from the Menu.
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -106,6 +108,47 @@ public class MiniGameTests : TestKit
 		}
 		Assert.Fail("the round did not end");
 		return null;
+	}
+
+	// J26: once the barrel aims low, a drag above its tip leaves the aim alone: the ball flies where the barrel
+	// points, not back across the screen.
+	[Fact]
+	public void BallFliesWhereTheBarrelAims()
+	{
+		StartFrom("TheDefender", "MiniGame_TheDefender");
+		Cmd("send " + Defender + " ActiveGame");
+		EngineHost.Run(4);
+		Cmd("swipe 360 300 0 150");
+		Cmd("swipe 0 150 0 100");
+		Cmd("swipe 0 300 0 330");
+		Cmd("send MiniGameEagleAttack_Launcher Fire 0");
+		Vector3 barrel = GameObject.Find("barrel").transform.right;
+		Assert.InRange(Vector3.Angle(barrel, Object.FindObjectOfType<MiniGameEagleAttack_Ball>().GetComponent<Rigidbody2D>().velocity), 0, 2);
+	}
+
+	// J26: a spawn chance above 0.85 sends a second group half a second later, mirrored across the middle.
+	[Fact]
+	public void HighChanceSpawnsAMirroredGroup()
+	{
+		StartFrom("TheDefender", "MiniGame_TheDefender");
+		FieldInfo rng = typeof(Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
+		object random = rng.GetValue(null);
+		// Group, x 1.1, chance 0.9, one bird, its lane; then the mirrored group's draws.
+		rng.SetValue(null, new Draws(0, 0.75, 0.9, 0.1, 0, 0, 0.75, 0.5, 0.1, 0));
+		Cmd("send MiniGameEagleAttack_EagleGenerator Generate 1000");
+		EngineHost.Run(0.6f);
+		rng.SetValue(null, random);
+		float[] xs = EaglesInPlay().Select(g => g.transform.position.x).OrderBy(x => x).ToArray();
+		Assert.Equal(2, xs.Length);
+		Assert.Equal(-xs[0], xs[1], 3);
+	}
+
+	// The engine's Random giving these draws first, then random ones.
+	class Draws : System.Random
+	{
+		readonly Queue<double> next;
+		public Draws(params double[] values) { next = new Queue<double>(values); }
+		protected override double Sample() => next.Count > 0 ? next.Dequeue() : base.Sample();
 	}
 
 	// J27: the first tap starts, taps flap, a passed gap scores and saves the best; a heart then a spike ends the
