@@ -292,6 +292,7 @@ public class BlockGenerator : MonoBehaviour
     public void ActiveCageMode()
     {
         GenerateSpike(1);
+        canGenerate = true;
         GenerateSpike(-1);
     }
 

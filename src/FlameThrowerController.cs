@@ -31,6 +31,7 @@ public class FlameThrowerController : MonoBehaviour
 
     public void Deactive()
     {
+        CancelInvoke("Active");
         firePS.Stop();
         ani.SetTrigger("Deactive");
         isActivated = false;

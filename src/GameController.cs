@@ -1310,7 +1310,7 @@ public class GameController : MonoBehaviour
     void OnApplicationPause(bool pause)
     {
 
-        if (ratePanel.active && !pause)
+        if (ratePanel.active && !pause && openRateTime != default(DateTime))
         {
             // Coming back from the store within 6 seconds is treated as not having rated, and no
             // reward is given.
@@ -1408,6 +1408,7 @@ public class GameController : MonoBehaviour
             text_totalCoinResult.text = currentCoin + string.Empty;
             yield return null;
         }
+        earnedCoin = t;
         text_earnedCoinResult.text = "Total gem: " + t + " gem";
         text_totalCoinResult.text = totalCoin + string.Empty;
     }

@@ -26,6 +26,8 @@ public class MiniGame_FlappyDunk_PlayerController : MonoBehaviour {
 	[SerializeField] Sprite[] flapSprites;
 	Sprite flapSprite, normalSprite;
 	int index;
+	// This run's bird effect, kept when Ready clears a trial's CurrentBirdEffect.
+	int currentEffect = -1;
 	 
 	[SerializeField] ParticleSystem blowPS;
 	Camera cam;
@@ -97,10 +99,10 @@ public class MiniGame_FlappyDunk_PlayerController : MonoBehaviour {
 			_transform.localEulerAngles = Vector3.Lerp(_transform.localEulerAngles, Vector3.zero, 0.1f);
 			yield return null;
 		}
-		int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
+		currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
 
 		// A trial effect lasts one run: it is cleared here, so CurrentBirdEffect is -1 on the next
-		// run, while currentEffect still holds this run's value and its particles still play.
+		// run, while currentEffect still holds this run's value and its particles play until death.
 		if(PlayerPrefs.GetInt("IsUsingTrial", 0) == 1) {
 			PlayerPrefs.SetInt("IsUsingTrial", 0);
 			PlayerPrefs.SetInt("CurrentBirdEffect", -1);
@@ -236,7 +238,6 @@ public class MiniGame_FlappyDunk_PlayerController : MonoBehaviour {
 		rb.simulated = false;
 		sr.enabled = true;
 		_transform.SetParent(currentParent);
-		int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
 		if (currentEffect != -1) {
 			effectPS[currentEffect].Play();
 			if (effectPS2[currentEffect] != null) {
@@ -344,7 +345,6 @@ public class MiniGame_FlappyDunk_PlayerController : MonoBehaviour {
 		sr.enabled = false;
 		EffectController.Instance.BlowEffect4(_transform.position);
 		MiniGame_FlappyDunk_GameController.Instance.GameOver();
-		int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
 		if (currentEffect != -1) {
 			effectPS[currentEffect].Stop();
 			if (effectPS2[currentEffect] != null) {

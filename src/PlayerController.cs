@@ -111,6 +111,8 @@ public class PlayerController : MonoBehaviour
 
     [SerializeField]
     private ParticleSystem[] effectPS, effectPS2;
+    // This run's bird effect, kept when Ready clears a trial's CurrentBirdEffect.
+    private int currentEffect = -1;
 
     [SerializeField]
     private PhysicsMaterial2D nonFrictionMat;
@@ -250,8 +252,8 @@ public class PlayerController : MonoBehaviour
 
 
         // The current effect is read before the trial keys are cleared. A trial effect still plays
-        // this run but is removed for the next one.
-        int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
+        // (and stops at death) this run but is removed for the next one.
+        currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
         if (PlayerPrefs.GetInt("IsUsingTrial", 0) == 1)
         {
             PlayerPrefs.SetInt("IsUsingTrial", 0);
@@ -514,6 +516,7 @@ public class PlayerController : MonoBehaviour
         {
             if (!isActivated)
             {
+                isFlapping = false;
                 yield break;
             }
             if (i % 2 == 0)
@@ -556,7 +559,6 @@ public class PlayerController : MonoBehaviour
 
         _transform.SetParent(currentParent);
         lightSR.gameObject.active = false;
-        int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
         if (currentEffect != -1)
         {
 
@@ -652,13 +654,13 @@ public class PlayerController : MonoBehaviour
         Transform _transformBooster = boosterSR.transform;
         boosterSR.enabled = true;
         booster2SR.enabled = true;
-        // The booster flame starts at zero. It grows 0.2 per frame for the 3-second boost and
-        // shrinks in the last 0.5 s.
+        // The booster flame starts at zero. It grows 0.2 per frame up to 0.7 and shrinks in the
+        // last 0.5 s.
         _transformBooster.localScale = Vector2.zero;
 
         while (timer > 0)
         {
-            if (_transformBooster.localScale.x < 0.7f)
+            if (_transformBooster.localScale.x < 0.7f && timer >= 0.5f)
             {
                 _transformBooster.localScale += new Vector3(0.2f, 0.2f);
             }
@@ -916,7 +918,6 @@ public class PlayerController : MonoBehaviour
         EffectController.Instance.BlowEffect4(_transform.position);
 
 
-        int currentEffect = PlayerPrefs.GetInt("CurrentBirdEffect", -1);
         if (currentEffect != -1)
         {
 

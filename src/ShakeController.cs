@@ -43,12 +43,14 @@ public class ShakeController : MonoBehaviour
 	{
 		if (shakeTimer >= 0)
 		{
-            // Power 0.05 gives an offset of up to 5 units. Each frame's offset adds to the current
-            // position, so offsets build up.
+            // Power 0.05 gives an offset of up to 5 units from the default position, which the
+            // camera takes again when the shake ends.
             Vector2 ShakePos = Random.insideUnitCircle * shakePower * 100 ;
-            Vector3 newPos = cam.localPosition;
-            cam.localPosition = new Vector3(newPos.x + ShakePos.x, newPos.y + ShakePos.y, newPos.z);
+            Vector3 newPos = cam.position;
+            cam.position = new Vector3(defaultPosX + ShakePos.x, defaultPosY + ShakePos.y, newPos.z);
 			shakeTimer -= Time.deltaTime;
+			if (shakeTimer < 0)
+				cam.position = new Vector3(defaultPosX, defaultPosY, newPos.z);
 		}
 	}
     // Update is called once per frame

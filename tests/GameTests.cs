@@ -127,8 +127,8 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J8: the 3-star reward ad pays its value once; the rate panel (level 6): store link, back within 6 s a message,
-	// later 50 gems and 2 energy; share.
+	// J8: the 3-star reward ad pays its value once; the rate panel (level 6): back without its button nothing, store
+	// link, back within 6 s a message, later 50 gems and 2 energy; share.
 	[Fact]
 	public void ResultRewards()
 	{
@@ -143,6 +143,9 @@ public class GameTests : TestKit
 		Assert.Contains(FB.LoggedEvents, e => e.Name == "GetRewardBonus");
 
 		Assert.True(GameController.Instance.ratePanel.activeSelf);
+		Cmd("pause");
+		Cmd("resume");
+		Assert.Equal(("", 50), (Dialog(), Int("Coin")));
 		Cmd("send GameController OpenRate");
 		Assert.Contains("OpenURL: https://play.google.com/store/apps", EngineHost.Output);
 		Cmd("pause");
@@ -266,14 +269,19 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J12: in endless play wall bounces score and blocks are made (Inferno), or spike walls (Caged); a spike ends the
-	// round with score and best shown and the best saved.
+	// J12: in endless play wall bounces score and blocks are made (Inferno), or spike walls (Caged, on both sides from the
+	// start); a spike ends the round with score and best shown and the best saved.
 	[Theory]
 	[InlineData(0, "BlockGenerator")]
 	[InlineData(2, "SpikeContainer")]
 	public void Endless(int mode, string made)
 	{
 		Play(("Mode", mode), ("BestEndless" + mode, 1));
+		if (mode == 2)
+		{
+			var xs = GameObject.Find(made).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.localPosition.x).ToArray();
+			Assert.Equal((0, true, true), (GameController.Instance.score, xs.Any(x => x < 0), xs.Any(x => x > 0)));
+		}
 		for (int i = 0; i < 20 && GameController.Instance.score < 2; i++)
 		{
 			Cmd("tap");
