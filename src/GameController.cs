@@ -236,11 +236,11 @@ public class GameController : MonoBehaviour
     {
         black.CrossFadeAlpha(0f, time, true);
 
-        Transform cameraTransform = black.transform;
-        int childs = cameraTransform.childCount;
+        Transform blackTransform = black.transform;
+        int childs = blackTransform.childCount;
         for (int i = 0; i < childs; i++)
         {
-            var img = cameraTransform.GetChild(i).GetComponent<Image>();
+            var img = blackTransform.GetChild(i).GetComponent<Image>();
             img.CrossFadeAlpha(0f, time, true);
         }
     }
@@ -249,11 +249,11 @@ public class GameController : MonoBehaviour
     {
         black.CrossFadeAlpha(1f, time , true);
 
-        Transform cameraTransform = black.transform;
-        int childs = cameraTransform.childCount;
+        Transform blackTransform = black.transform;
+        int childs = blackTransform.childCount;
         for (int i = 0; i < childs; i++)
         {
-            var img = cameraTransform.GetChild(i).GetComponent<Image>();
+            var img = blackTransform.GetChild(i).GetComponent<Image>();
             img.CrossFadeAlpha(1f, time, true);
         }
     }
@@ -483,7 +483,7 @@ public class GameController : MonoBehaviour
     {
         // type 1 is a win. Any other value is a loss.
         float delay = 1;
-        if (type == 1)
+        if (type == GameOverReason.SUCCESS)
         {
             FBManager.Instance.LogCompleteLevel(chapter, level);
             isWon = true;
@@ -557,17 +557,17 @@ public class GameController : MonoBehaviour
         // Pans 14 units right, speeding up by 0.0025 per frame. The black overlay starts a
         // 1-second fade once 8 units remain.
         float to = cameraFlow.position.x + 14;
-        bool check = false;
+        bool fadeStarted = false;
         while (cameraFlow.position.x < to)
         {
             cameraFlow.localPosition += new Vector3(vel,0);
 
             vel += 0.0025f;
-            if (!check)
+            if (!fadeStarted)
             {
                 if (to - cameraFlow.position.x < 8)
                 {
-                    check = true;
+                    fadeStarted = true;
                     black2.gameObject.active = true;
                     black2.CrossFadeAlpha(0, 0, true);
                     black2.CrossFadeAlpha(1, 1, true);
@@ -665,8 +665,8 @@ public class GameController : MonoBehaviour
 
         Vector3 to = t.localPosition;
 
-        Vector3 player = ConvertToUIPosition(PlayerController.Instance.GetPosition());
-        Vector3 from = new Vector3(player.x,player.y);
+        Vector3 playerUIPos = ConvertToUIPosition(PlayerController.Instance.GetPosition());
+        Vector3 from = new Vector3(playerUIPos.x,playerUIPos.y);
         Vector3 toScale = t.localScale;
 
         t.localPosition = from;
@@ -1173,9 +1173,9 @@ public class GameController : MonoBehaviour
         // Ads is 0 unless ads have been turned off, so ads are shown by default.
         if (PlayerPrefs.GetInt("Ads", 0) == 0)
         {
-            int current = PlayerPrefs.GetInt("CurrentPhase", 1);
-            Debug.Log("ROUND: " + ROUND_TIL_AD + "    " + PlayerPrefs.GetInt("InterstitialAdCount" + current , 100));
-            if (ROUND_TIL_AD > PlayerPrefs.GetInt("InterstitialAdCount" + current, 100))
+            int currentPhase = PlayerPrefs.GetInt("CurrentPhase", 1);
+            Debug.Log("ROUND: " + ROUND_TIL_AD + "    " + PlayerPrefs.GetInt("InterstitialAdCount" + currentPhase , 100));
+            if (ROUND_TIL_AD > PlayerPrefs.GetInt("InterstitialAdCount" + currentPhase, 100))
             {
                 Debug.Log("SHOW VIDEO AD");
                 Support.Instance.ShowInterstitialAd();
@@ -1378,18 +1378,17 @@ public class GameController : MonoBehaviour
 
     public void AddCoin(int amount)
     {
-        int bonusCoin = amount;
-        StartCoroutine(Add(bonusCoin));
+        StartCoroutine(Add(amount));
     }
 
     IEnumerator Add(int bonusCoin)
     {
         int currentCoin = PlayerPrefs.GetInt("Coin", 0);
-        int totalCoin = currentCoin + bonusCoin;
-        int t = earnedCoin + bonusCoin;
+        int targetCoin = currentCoin + bonusCoin;
+        int targetEarnedCoin = earnedCoin + bonusCoin;
         // The full amount is saved before the animation, so leaving early does not lose gems.
-        PlayerPrefs.SetInt("Coin", totalCoin);
-        while (currentCoin < totalCoin)
+        PlayerPrefs.SetInt("Coin", targetCoin);
+        while (currentCoin < targetCoin)
         {
             SFXPlayer.Instance.PlaySFX(addCoinSFX, 1);
             if (bonusCoin < 10)
@@ -1408,9 +1407,9 @@ public class GameController : MonoBehaviour
             text_totalCoinResult.text = currentCoin + string.Empty;
             yield return null;
         }
-        earnedCoin = t;
-        text_earnedCoinResult.text = "Total gem: " + t + " gem";
-        text_totalCoinResult.text = totalCoin + string.Empty;
+        earnedCoin = targetEarnedCoin;
+        text_earnedCoinResult.text = "Total gem: " + targetEarnedCoin + " gem";
+        text_totalCoinResult.text = targetCoin + string.Empty;
     }
 
     public void RewardFreeEnergy(int value)
@@ -1920,9 +1919,9 @@ public class GameController : MonoBehaviour
 
         if (PlayerPrefs.GetInt("Ads", 0) == 0)
         {
-            int current = PlayerPrefs.GetInt("CurrentPhase", 1);
-            Debug.Log("ROUND: " + ROUND_TIL_AD + "    " + PlayerPrefs.GetInt("InterstitialAdCount" + current, 100));
-            if (ROUND_TIL_AD > PlayerPrefs.GetInt("InterstitialAdCount" + current, 100))
+            int currentPhase = PlayerPrefs.GetInt("CurrentPhase", 1);
+            Debug.Log("ROUND: " + ROUND_TIL_AD + "    " + PlayerPrefs.GetInt("InterstitialAdCount" + currentPhase, 100));
+            if (ROUND_TIL_AD > PlayerPrefs.GetInt("InterstitialAdCount" + currentPhase, 100))
             {
                 Debug.Log("SHOW VIDEO AD");
                 Support.Instance.ShowInterstitialAd();
