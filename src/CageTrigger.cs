@@ -44,8 +44,7 @@ public class CageTrigger : MonoBehaviour
 
     void Follow()
     {
-        BirdFollow bf = bird.GetComponent<BirdFollow>();
-        PlayerController.Instance.ActiveFollower(bf);
+        PlayerController.Instance.ActiveFollower(bird.GetComponent<BirdFollow>());
     }
 
     public void OnCollisionEnter2D(Collision2D collision)

@@ -9,8 +9,7 @@ public class Eagle : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Meant to be called by an animation event or other caller; forwards the hit to
-	/// IntroController.
+	/// Forwards the hit to IntroController.
 	/// </summary>
 	public void Attack()
 	{

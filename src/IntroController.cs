@@ -112,7 +112,7 @@ public class IntroController : MonoBehaviour {
 	[SerializeField]
 	private Rigidbody2D birdRB, cageRB;
 
-	private bool wait = false;
+	private bool wakeUpLineDone = false;
 
 	[SerializeField]
 	private Animator scene6Ani;
@@ -670,8 +670,7 @@ public class IntroController : MonoBehaviour {
 		// The scene stays up for about 2 s in total, counted from when the line began. Time
 		// already spent waiting for the tap is subtracted, with a floor of 1 s. For example, a tap
 		// after 0.5 s closes the scene 1.5 s later, and a tap after 3 s closes it 1 s later.
-		float t = 2-timer;
-		Invoke("CloseScene2",Mathf.Max(1,t));
+		Invoke("CloseScene2",Mathf.Max(1,2-timer));
 		Invoke("ActiveDontTouchIcon",0.5f);
 	}
 
@@ -807,8 +806,7 @@ public class IntroController : MonoBehaviour {
 		nextBtn.active = false;
 		canNext = false;
 
-		float t = 2-timer;
-		StartCoroutine(CloseScene4(Mathf.Max(1,t)));
+		StartCoroutine(CloseScene4(Mathf.Max(1,2-timer)));
 		Invoke("ActiveDontTouchIcon",0.5f);
 
 	}
@@ -833,7 +831,7 @@ public class IntroController : MonoBehaviour {
 
 	}
 	/// <summary>
-	/// Sets wait after the wake-up line clears. PlayScene5 holds its next dialogue until then.
+	/// Sets wakeUpLineDone after the wake-up line clears. PlayScene5 holds its next dialogue until then.
 	/// </summary>
 	IEnumerator StartLineScene5(){
 		yield return new WaitForSeconds(0.2f);
@@ -856,7 +854,7 @@ public class IntroController : MonoBehaviour {
 
 
 			yield return new WaitForSeconds(0.3f);
-			wait = true;
+			wakeUpLineDone = true;
 
 		StartCoroutine(PlayScene5());
 	}
@@ -885,9 +883,9 @@ public class IntroController : MonoBehaviour {
 		int velX = 1;
 		HingeJoint2D hj = cageRB.GetComponent<HingeJoint2D>();
 
-		Transform _transform = birdS5;
+		Transform birdTransform = birdS5;
 
-		while(!wait){
+		while(!wakeUpLineDone){
 			yield return null;
 		}
 		storyPanel.active = true;
@@ -915,7 +913,7 @@ public class IntroController : MonoBehaviour {
 		// within 1.2 units in the current direction reverses velX and flips the sprite. After four
 		// counted hits, the next wall contact ends the loop and disables the hinge joint so the
 		// cage drops.
-		int index = 4;
+		int hitsLeft = 4;
 		while(true){
 			if(Input.GetButtonDown("Fire1")){
 				birdRB.AddForce(new Vector2(velX*7,8),ForceMode2D.Impulse);
@@ -923,14 +921,14 @@ public class IntroController : MonoBehaviour {
 
 				yield return new WaitForSeconds(0.4f);
 			}
-			RaycastHit2D hit = Physics2D.Raycast(_transform.position,new Vector2(velX,0),1.2f,1<<LayerMask.NameToLayer("Wall"));
+			RaycastHit2D hit = Physics2D.Raycast(birdTransform.position,new Vector2(velX,0),1.2f,1<<LayerMask.NameToLayer("Wall"));
 			if(hit.collider!=null){
-				if(index <=0)
+				if(hitsLeft <=0)
 					break;
 				SFXPlayer.Instance.PlaySFX(birdSmash,0.6f);
-				index--;
+				hitsLeft--;
 				velX = -velX;
-				_transform.localScale = new Vector3(-_transform.localScale.x, _transform.localScale.y,1);
+				birdTransform.localScale = new Vector3(-birdTransform.localScale.x, birdTransform.localScale.y,1);
 				birdImaegS6.sprite = birdSmashSprite;
 				yield return new WaitForSeconds(0.25f);
 				birdImaegS6.sprite = birdNormalSprite;

@@ -46,8 +46,7 @@ public class Loading : MonoBehaviour
         Transform blackTransform = black.transform;
         for(int i = 0; i < blackTransform.GetChildCount(); i++)
         {
-            Image temp = blackTransform.GetChild(i).GetComponent<Image>();
-            temp.CrossFadeAlpha(0.0f, 0.0f, true);
+            blackTransform.GetChild(i).GetComponent<Image>().CrossFadeAlpha(0.0f, 0.0f, true);
         }
         yield return null;
         sword.GetComponent<Image>().CrossFadeAlpha(1.0f, 0.3f, true);
@@ -105,8 +104,7 @@ public class Loading : MonoBehaviour
         black.CrossFadeAlpha(1.0f, 0.25f, true);
         for (int i = 0; i < blackTransform.GetChildCount(); i++)
         {
-            Image temp = blackTransform.GetChild(i).GetComponent<Image>();
-            temp.CrossFadeAlpha(1.0f, 0.25f, true);
+            blackTransform.GetChild(i).GetComponent<Image>().CrossFadeAlpha(1.0f, 0.25f, true);
         }
         
         music.volume = music2.volume = 0.0f;

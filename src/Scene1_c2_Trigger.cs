@@ -26,7 +26,7 @@ public class Scene1_c2_Trigger : MonoBehaviour {
 	/// </summary>
 	private IEnumerator Light()
 	{
-		float thunderCount = 0;
+		float brightness = 0;
 		float a = 0;
 		Color thisColor = new Color(a, a, a);
 		RenderSettings.ambientSkyColor = thisColor;
@@ -49,7 +49,7 @@ public class Scene1_c2_Trigger : MonoBehaviour {
 		}
 		yield return new WaitForSeconds (2);
 		// Reset only once, so later flashes start from the leftover value of -2.5.
-		thunderCount = 0;
+		brightness = 0;
 		bool change = false;
 		while (true)
 		{
@@ -60,32 +60,32 @@ public class Scene1_c2_Trigger : MonoBehaviour {
 			{
 				if (change == false)
 				{
-					// The flash climbs 20 per frame. After 200 the count is 220, a second thunder
+					// The flash climbs 20 per frame. After 200 the brightness is 220, a second thunder
 					// plays, and the fade-down starts.
-					if (thunderCount > 200)
+					if (brightness > 200)
 					{
 						change = true;
 						SFXPlayer.Instance.PlaySFX (thunderSFX[Random.RandomRange (0, thunderSFX.Length)], 1);
 						yield return new WaitForSeconds (Random.Range(0.1f, 0.8f));
 						continue;
 					}
-					thisColor = new Color(thunderCount / 255.0f, thunderCount / 255.0f, thunderCount / 255.0f);
+					thisColor = new Color(brightness / 255.0f, brightness / 255.0f, brightness / 255.0f);
 					RenderSettings.ambientSkyColor = thisColor;
 					RenderSettings.ambientGroundColor = thisColor;
 					RenderSettings.ambientEquatorColor = thisColor;
-					thunderCount += 20; // 20
+					brightness += 20; // 20
 				}
 				else
 				{
 					// Falls 2.5 per frame, from 220 to below zero in about 89 frames, then waits 2
 					// s before the next flash.
-					if (thunderCount < 0)
+					if (brightness < 0)
 						break;
-					thisColor = new Color(thunderCount / 255.0f, thunderCount / 255.0f, thunderCount / 255.0f);
+					thisColor = new Color(brightness / 255.0f, brightness / 255.0f, brightness / 255.0f);
 					RenderSettings.ambientSkyColor = thisColor;
 					RenderSettings.ambientGroundColor = thisColor;
 					RenderSettings.ambientEquatorColor = thisColor;
-					thunderCount -= 2.5f; // 2.5f
+					brightness -= 2.5f; // 2.5f
 				}
 				yield return null;
 			}
