@@ -25,10 +25,10 @@ public class BullentineControlle : MonoBehaviour
     /// </summary>
     int[] prizes = { 20, 50, 150, 250, 300 };
     /// <summary>
-    /// This field is never assigned or read; the next claim time is held in today.
+    /// This field is never assigned or read; the next claim time is held in nextClaimTime.
     /// </summary>
     System.DateTime lastGetRewardTime;
-    System.DateTime today;
+    System.DateTime nextClaimTime;
     [SerializeField]
     TextMeshProUGUI timerDailyRewardText;
     [SerializeField]
@@ -42,9 +42,9 @@ public class BullentineControlle : MonoBehaviour
     void Start()
     {
         Instance = this;
-        // today holds the earliest time the current slot can be claimed, not the calendar date; on
-        // first run it defaults to midnight today, so the first reward is available at once.
-        today = System.DateTime.Parse(PlayerPrefs.GetString("TodayReward", System.DateTime.Today.ToString()));
+        // nextClaimTime holds the earliest time the current slot can be claimed; on first run it
+        // defaults to midnight today, so the first reward is available at once.
+        nextClaimTime = System.DateTime.Parse(PlayerPrefs.GetString("TodayReward", System.DateTime.Today.ToString()));
         dayInARow = PlayerPrefs.GetInt("DayInARow", 0);
         SetNews(UpdatePopup.Instance.GetNews());
         // The last child of holder is left out of days, so holder needs one more child than there
@@ -114,14 +114,13 @@ public class BullentineControlle : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes the time left until today as "HH:MM". Only the Hours component is used, so spans of a
+    /// Writes the time left until nextClaimTime as "HH:MM". Only the Hours component is used, so spans of a
     /// day or more drop the days part.
     /// </summary>
     void SetTimer()
     {
         int hours = 0, minutes = 0;
-        System.DateTime present = today;
-        System.TimeSpan span = present.Subtract(System.DateTime.Now);
+        System.TimeSpan span = nextClaimTime.Subtract(System.DateTime.Now);
         timerDailyRewardText.text = string.Empty;
         if(span.Hours <= 9) timerDailyRewardText.text += "0";
         timerDailyRewardText.text += span.Hours + ":";
@@ -133,8 +132,8 @@ public class BullentineControlle : MonoBehaviour
     {
         // Midnight tonight plus 24 hours, so after a reset the first slot opens at the start of
         // the day after tomorrow.
-        today = System.DateTime.Today.AddHours(24);
-        PlayerPrefs.SetString("TodayReward", today.ToString());
+        nextClaimTime = System.DateTime.Today.AddHours(24);
+        PlayerPrefs.SetString("TodayReward", nextClaimTime.ToString());
         dayInARow = 0;
         PlayerPrefs.SetInt("DayInARow", dayInARow);
         SetTimer();
@@ -156,12 +155,12 @@ public class BullentineControlle : MonoBehaviour
     void Init()
     {
         bool hasChange = false;
-        System.TimeSpan present = System.DateTime.Now.Subtract(today);
-        if (System.DateTime.Now > today)
+        System.TimeSpan elapsed = System.DateTime.Now.Subtract(nextClaimTime);
+        if (System.DateTime.Now > nextClaimTime)
         {
             // A missed day breaks the streak. Example: claimable from 00:00 Monday, opened at
             // 01:00 Tuesday is 25 hours late, so the board resets.
-            if(present.TotalHours > 24)
+            if(elapsed.TotalHours > 24)
             {
                 ResetDay();
             }else
@@ -210,7 +209,7 @@ public class BullentineControlle : MonoBehaviour
         StartCoroutine(TearDown(days[dayInARow].GetChild(1)));
         // The next claim opens 24 hours after the previous claim time, not after now, so the daily
         // time stays fixed.
-        today = today.AddHours(24);
+        nextClaimTime = nextClaimTime.AddHours(24);
         SetTimer();
         dayInARow++;
         // After the fifth claim the streak wraps to slot 0; ResetDay is delayed one second so the
@@ -223,7 +222,7 @@ public class BullentineControlle : MonoBehaviour
         timer.gameObject.active = true;
         timer.localPosition = new Vector3(days[dayInARow].localPosition.x, -153.9f);
         PlayerPrefs.SetInt("DayInARow", dayInARow);
-        PlayerPrefs.SetString("TodayReward", today.ToString());
+        PlayerPrefs.SetString("TodayReward", nextClaimTime.ToString());
     }
 
     void PushReward()

@@ -152,8 +152,7 @@ public class MenuController : MonoBehaviour {
 			PlayerPrefs.SetInt ("RetryTime", 0);
 
 			UpdateAllCoinBoard(PlayerPrefs.GetInt("Coin", 0));
-            int totalStar = GetTotalStar();
-            currentStarsBoard.text = "<size=40>Total <size=55>" + totalStar + "<sprite=3>";
+            currentStarsBoard.text = "<size=40>Total <size=55>" + GetTotalStar() + "<sprite=3>";
 
             blurBG.gameObject.SetActive(true);
             Invoke("Blur", 0.1f);
@@ -234,8 +233,7 @@ public class MenuController : MonoBehaviour {
                 rateTitle1.text = rateTitle2.text = "Good Evenning Player";
             }
 
-            int phase = GetCurrentPhase();
-            PlayerPrefs.SetInt("CurrentPhase", phase);
+            PlayerPrefs.SetInt("CurrentPhase", GetCurrentPhase());
 
             CheckDailyReward();
             UpdateBullentineNotifier();
@@ -253,8 +251,7 @@ public class MenuController : MonoBehaviour {
             // it. CallEagle resets the counter.
             if (PlayerPrefs.GetInt("EagleAppear", 0) >= 5)
             {
-                float chance = UnityEngine.Random.Range(0f, 1f);
-                if (chance > 0.85f)
+                if (UnityEngine.Random.Range(0f, 1f) > 0.85f)
                 {
                     Invoke("CallEagle", UnityEngine.Random.RandomRange(1, 3f));
                 }
@@ -416,11 +413,10 @@ public class MenuController : MonoBehaviour {
                     bool offerPushed = false;
                     if (EnergyManager.Instance.GetEnergy() < 5)
                     {
-                        DateTime now = DateTime.Now;
                         // Each energy or coin offer is pushed only when more than 30 minutes have
                         // passed since the stored click time. With no stored value the default is
                         // now, giving zero minutes, so the offer is not pushed.
-                        if (now.Subtract(DateTime.Parse(PlayerPrefs.GetString("LastTimeClickOfferEnergy", DateTime.Now.ToString()))).TotalMinutes > 30)
+                        if (DateTime.Now.Subtract(DateTime.Parse(PlayerPrefs.GetString("LastTimeClickOfferEnergy", DateTime.Now.ToString()))).TotalMinutes > 30)
                         {
                             UnityEngine.Debug.Log("ENERGY");
                             OfferManager.Instance.Active();
@@ -431,8 +427,7 @@ public class MenuController : MonoBehaviour {
 
                     if (!offerPushed && coin < 500 && coin > 40)
                     {
-                        DateTime now = DateTime.Now;
-                        if (now.Subtract(DateTime.Parse(PlayerPrefs.GetString("LastTimeClickOfferCoin", DateTime.Now.ToString()))).TotalMinutes > 30)
+                        if (DateTime.Now.Subtract(DateTime.Parse(PlayerPrefs.GetString("LastTimeClickOfferCoin", DateTime.Now.ToString()))).TotalMinutes > 30)
                         {
                             UnityEngine.Debug.Log("COIN");
                             OfferManager.Instance.Active();
@@ -653,16 +648,14 @@ public class MenuController : MonoBehaviour {
     /// </summary>
     private IEnumerator AddCoin(int value,bool showMessage)
     {
-        int step = value;
-       
         int totalCoin = PlayerPrefs.GetInt("Coin", 0);
-        int to = totalCoin + step;
+        int to = totalCoin + value;
         PlayerPrefs.SetInt("Coin", to);
         // A zero or negative value skips the count-up, and the final UpdateAllCoinBoard still
         // shows the saved total.
         while (totalCoin < to)
         {
-            totalCoin += Mathf.Max(1, step / 10);
+            totalCoin += Mathf.Max(1, value / 10);
             UpdateAllCoinBoard(totalCoin);
             yield return null;
         }
@@ -671,7 +664,7 @@ public class MenuController : MonoBehaviour {
 
         if (showMessage)
         {
-            MessageDialog.Instance.ShowMessage("you got<size=50> " + step + "<sprite=2>");
+            MessageDialog.Instance.ShowMessage("you got<size=50> " + value + "<sprite=2>");
         }
 
         totalCoin = to;
@@ -866,19 +859,19 @@ public class MenuController : MonoBehaviour {
 		}
 
 
-        bool flag = false;
+        bool isAnyPanelActive = false;
 
         for (int i = 0; i < panels.Length; i++)
         {
             if (panels[i].activeSelf == true)
             {
-                flag = true;
+                isAnyPanelActive = true;
                 break;
             }
         }
         // Swipe gestures are read only while no panel in panels is open. A touch counts only if it
         // starts above y 160 and ends within about one second.
-        if (!flag)//all not active
+        if (!isAnyPanelActive)//all not active
         {
             if (touchTimer > 0)
             {

@@ -47,8 +47,7 @@ public class Selector : MonoBehaviour
 			players.Add (holderChild);
 			GameObject lockObj = holderChild.transform.GetChild (2).gameObject;
 			lockers.Add (lockObj);
-			TextMeshProUGUI text = lockObj.GetComponentInChildren<TextMeshProUGUI> ();
-			text.text = prices [i] + string.Empty;
+			lockObj.GetComponentInChildren<TextMeshProUGUI> ().text = prices [i] + string.Empty;
 
 
 			GameObject boxCondition = holderChild.transform.GetChild (3).gameObject;
@@ -132,15 +131,15 @@ public class Selector : MonoBehaviour
 		SFXPlayer.Instance.PlaySFX (buySFX, 1);
 		MessageDialog.Instance.ShowMessage ("<size=70>Thank you\n<size=50>A new bird has been added to your collection");
 		#if UNITY_ANDROID
-		int a = int.Parse (id [17] + string.Empty + id[18]);
-		Debug.Log(id+"  "+a);
+		int birdIndex = int.Parse (id [17] + string.Empty + id[18]);
+		Debug.Log(id+"  "+birdIndex);
 		#elif UNITY_IOS
-		int a = int.Parse (id [11] + string.Empty + id[12]);
+		int birdIndex = int.Parse (id [11] + string.Empty + id[12]);
 		#endif
-		FBManager.Instance.LogPurchaseBird (a);
-		Debug.Log ("BUY BIRD " + a);
-		PlayerPrefs.SetInt ("Player" + a, 1);
-		Select (a);
+		FBManager.Instance.LogPurchaseBird (birdIndex);
+		Debug.Log ("BUY BIRD " + birdIndex);
+		PlayerPrefs.SetInt ("Player" + birdIndex, 1);
+		Select (birdIndex);
 		Refresh ();
 	}
 

@@ -20,8 +20,7 @@ public class Settings : MonoBehaviour {
 	{
 		// A missing key means sound on. AudioListener.pause silences all audio in the game, not
 		// just this menu.
-		int sound = PlayerPrefs.GetInt ("Sound", 1);
-		if (sound == 1)
+		if (PlayerPrefs.GetInt ("Sound", 1) == 1)
 		{
 			isMute = false;
 			selected_sfx.SetActive (true);

@@ -32,9 +32,9 @@ public class StoreController : MonoBehaviour
         // characters with a digit there; a value above 5 overruns the table. Digit 3 credits 1800
         // coins.
         int lastNumber = int.Parse(id[17].ToString());
-        int[] arrTest = { 0, 500, 1100, 1800, 2500, 3500 };
+        int[] coinAmounts = { 0, 500, 1100, 1800, 2500, 3500 };
         Debug.Log("BUY GEM " + lastNumber);
-        MenuController.Instance.AddCoinToAcc(arrTest[lastNumber]);
+        MenuController.Instance.AddCoinToAcc(coinAmounts[lastNumber]);
     }
     public void OpenAd()
     {
