@@ -120,10 +120,10 @@ public class BlockGenerator : MonoBehaviour
             {
                 // Expects five pre-placed children per block prefab, in prefab order, so pool
                 // index / 5 gives the block type.
-                GameObject cloud = blockParent.GetChild(i * 5 + j).gameObject;
-                cloud.transform.SetParent(transform);
-                cloud.active = false;
-                blocks.Add(cloud);
+                GameObject block = blockParent.GetChild(i * 5 + j).gameObject;
+                block.transform.SetParent(transform);
+                block.active = false;
+                blocks.Add(block);
             }
         }
 
@@ -150,15 +150,15 @@ public class BlockGenerator : MonoBehaviour
 
     IEnumerator ZoomIn()
     {
-        Transform chap = chapters[chapter - 1].transform.GetChild(level - 1);
-        chap.gameObject.active = true;
+        Transform levelParent = chapters[chapter - 1].transform.GetChild(level - 1);
+        levelParent.gameObject.active = true;
 
-        while (chap.localScale.x < 2)
+        while (levelParent.localScale.x < 2)
         {
-            chap.localScale = Vector3.Lerp(chap.localScale, Vector3.one * 2.5f, 0.01f);
+            levelParent.localScale = Vector3.Lerp(levelParent.localScale, Vector3.one * 2.5f, 0.01f);
             yield return null;
         }
-        chap.localScale = Vector3.one * 2;
+        levelParent.localScale = Vector3.one * 2;
     }
 
     void InitLevel(int chapter, int level)
@@ -170,10 +170,10 @@ public class BlockGenerator : MonoBehaviour
 
         for (int i = 0; i < 3; i++)
         {
-            Transform temp = levelParent.GetChild(i);
-            temp.gameObject.active = false;
+            Transform child = levelParent.GetChild(i);
+            child.gameObject.active = false;
             isBlockActivated.Add(false);
-            blocksLevel.Add(temp);
+            blocksLevel.Add(child);
             noDeactive.Add(false);
         }
 
@@ -199,15 +199,15 @@ public class BlockGenerator : MonoBehaviour
 
         for (int i = start; i < levelParent.GetChildCount() - 1; i++)
         {
-            Transform temp = levelParent.GetChild(i);
+            Transform child = levelParent.GetChild(i);
             // These obstacle types get a wider 30-unit window in chapter 4, so they stay active
             // longer.
-            if (temp.gameObject.name.Contains("Laser") || temp.gameObject.name.Contains("Door2") || temp.gameObject.name.Contains("Door3") || temp.gameObject.name.Contains("Painting1"))
+            if (child.gameObject.name.Contains("Laser") || child.gameObject.name.Contains("Door2") || child.gameObject.name.Contains("Door3") || child.gameObject.name.Contains("Painting1"))
                 noDeactive.Add(true);
             else
                 noDeactive.Add(false);
-            blocksLevel.Add(temp);
-            temp.gameObject.active = false;
+            blocksLevel.Add(child);
+            child.gameObject.active = false;
             isBlockActivated.Add(false);
         }
 
@@ -223,9 +223,9 @@ public class BlockGenerator : MonoBehaviour
         GameController.Instance.SaveBird();
     }
 
-    public void GetStar(int chapter, int level, int star, GameObject obj)
+    public void GetStar(int chapter, int level, int star, GameObject starObject)
     {
-        obj.active = false;
+        starObject.active = false;
         GameController.Instance.SetStar(star);
     }
 
@@ -303,22 +303,22 @@ public class BlockGenerator : MonoBehaviour
     IEnumerator CageZoomIn()
     {
         yield return new WaitForSeconds(0.5f);
-        Transform chap = chapters[chapter - 1].transform.GetChild(level - 1);
+        Transform levelParent = chapters[chapter - 1].transform.GetChild(level - 1);
 
-        while (chap.localScale.x > 1)
+        while (levelParent.localScale.x > 1)
         {
-            chap.localScale -= new Vector3(Time.deltaTime, Time.deltaTime, 0) * 1.5f;
+            levelParent.localScale -= new Vector3(Time.deltaTime, Time.deltaTime, 0) * 1.5f;
             yield return null;
         }
 
-        chap.localScale = Vector3.one;
+        levelParent.localScale = Vector3.one;
     }
 
     public void HideAll()
     {
         canGenerate = false;
-        List<Transform> temp = new List<Transform>();
-        List<Transform> temp2 = new List<Transform>();
+        List<Transform> leftSpikes = new List<Transform>();
+        List<Transform> rightSpikes = new List<Transform>();
 
         for (int i = 0; i < spikes.Count; i++)
         {
@@ -326,16 +326,16 @@ public class BlockGenerator : MonoBehaviour
             {
                 if(spikes[i].transform.localPosition.x < 0)
                 {
-                    temp.Add(spikes[i].transform);
+                    leftSpikes.Add(spikes[i].transform);
                 }
                 else
                 {
-                    temp2.Add(spikes[i].transform);
+                    rightSpikes.Add(spikes[i].transform);
                 }
             }
         }
-        StartCoroutine(HideSpike(temp, -1));
-        StartCoroutine(HideSpike(temp2, 1));
+        StartCoroutine(HideSpike(leftSpikes, -1));
+        StartCoroutine(HideSpike(rightSpikes, 1));
 
     }
 
@@ -354,16 +354,13 @@ public class BlockGenerator : MonoBehaviour
     /// </summary>
     Transform GetSpike()
     {
-        Transform temp = null;
         int index = 0;
         do
         {
             index = Random.Range(0, spikes.Count);
         } while (spikes[index].active);
         spikes[index].active = true;
-        temp = spikes[index].transform;
-
-        return temp;
+        return spikes[index].transform;
     }
 
     private void ResetGenerate()
@@ -396,20 +393,20 @@ public class BlockGenerator : MonoBehaviour
             SetDeltaCageMode(4, 8);
         }
 
-        List<Transform> temp = new List<Transform>();
+        List<Transform> oldSpikes = new List<Transform>();
         for (int i = 0; i < spikes.Count; i++)
         {
             if (spikes[i].active)
             {
                 if(side*spikes[i].transform.localPosition.x > 0)
                 {
-                    temp.Add(spikes[i].transform);
+                    oldSpikes.Add(spikes[i].transform);
                 }
             }
         }
-        if (temp.Count != 0)
+        if (oldSpikes.Count != 0)
         {
-            StartCoroutine(HideSpike(temp, side));
+            StartCoroutine(HideSpike(oldSpikes, side));
         }
 
         // 25 slots, 0.3 units apart starting at -3.6. Slots marked 1 stay open as gaps and every
@@ -446,7 +443,7 @@ public class BlockGenerator : MonoBehaviour
             }
         }
 
-        List<Transform> temp2 = new List<Transform>();
+        List<Transform> newSpikes = new List<Transform>();
         for(int i = 0; i < 25; i++)
         {
             if(positions[i] == 0)
@@ -454,11 +451,11 @@ public class BlockGenerator : MonoBehaviour
                 Transform trans = GetSpike();
                 trans.localPosition = new Vector3(3 * side, i * 0.30f + -3.60f);
                 trans.localEulerAngles = new Vector3(0,0,90*side );
-                temp2.Add(trans);
+                newSpikes.Add(trans);
             }
         }
 
-        StartCoroutine(ShowSpike(temp2, side));
+        StartCoroutine(ShowSpike(newSpikes, side));
 
         rand = Random.Range(0, 1f);
         if (rand > 0.6f)
@@ -467,7 +464,7 @@ public class BlockGenerator : MonoBehaviour
         }
     }
 
-    IEnumerator HideSpike(List<Transform> temp2, int side)
+    IEnumerator HideSpike(List<Transform> spikesToHide, int side)
     {
         // Slides the spikes outward by 0.1 per frame for half a second, then returns them to the
         // pool.
@@ -475,19 +472,19 @@ public class BlockGenerator : MonoBehaviour
         while (timer > 0)
         {
             timer -= Time.deltaTime;
-            for (int i = 0; i < temp2.Count; i++)
+            for (int i = 0; i < spikesToHide.Count; i++)
             {
-                temp2[i].localPosition += new Vector3(0.1f * side, 0);
+                spikesToHide[i].localPosition += new Vector3(0.1f * side, 0);
             }
             yield return null;
         }
-        for (int i = 0; i < temp2.Count; i++)
+        for (int i = 0; i < spikesToHide.Count; i++)
         {
-            temp2[i].gameObject.active = false;
+            spikesToHide[i].gameObject.active = false;
         }
     }
 
-    IEnumerator ShowSpike(List<Transform> temp, int side)
+    IEnumerator ShowSpike(List<Transform> spikesToShow, int side)
     {
         float x = 3 * side;
         float to = 2.616f;
@@ -497,9 +494,9 @@ public class BlockGenerator : MonoBehaviour
         while (d > 0)
         {
             d -= 0.05f;
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < spikesToShow.Count; i++)
             {
-                temp[i].localPosition += new Vector3(-0.05f*side, 0);
+                spikesToShow[i].localPosition += new Vector3(-0.05f*side, 0);
             }
             yield return null;
         }
@@ -558,7 +555,7 @@ public class BlockGenerator : MonoBehaviour
     void Generate(float root)
     {
         int index = 0;
-        int offset = index / 5;
+        int blockType = index / 5;
         int floor = 0;
         int ceil = 0;
         
@@ -567,8 +564,7 @@ public class BlockGenerator : MonoBehaviour
         {
             // While the camera is below y = 80, each 20-unit band uses order[] to limit which
             // block types can appear. Above that band the full range of 11 types is used.
-            int index1 = (int)CameraFlow.Instance.transform.localPosition.y;
-            indexOrder = index1 / 20;
+            indexOrder = (int)CameraFlow.Instance.transform.localPosition.y / 20;
 
             if (indexOrder <= 3)
             {
@@ -650,17 +646,17 @@ public class BlockGenerator : MonoBehaviour
         do
         {
             index = UnityEngine.Random.Range(floor, ceil);
-            offset = index / 5;
+            blockType = index / 5;
         }
-        while (blocks[index].active || (offset) == lastType);
+        while (blocks[index].active || (blockType) == lastType);
 
         float min = 0;
         float max = 0;
 
-        offset = index / 5;
+        blockType = index / 5;
 
-        float root1 = 0;
-        float offsetRoot = 0;
+        float gemOffsetY = 0;
+        float gemChance = 0;
         float rate = 0;
 
         // Per-type rows hold min x, max x, gem y offset, gem chance and an unused value. Rows past
@@ -685,11 +681,11 @@ public class BlockGenerator : MonoBehaviour
             {-2.25f,2.25f,0.7f,0.2f,0.5f},
         };
 
-        min = value[offset, 0];
-        max = value[offset, 1];
-        root1 = value[offset, 2];
-        offsetRoot = value[offset, 3];
-        rate = value[offset, 4];
+        min = value[blockType, 0];
+        max = value[blockType, 1];
+        gemOffsetY = value[blockType, 2];
+        gemChance = value[blockType, 3];
+        rate = value[blockType, 4];
 
         bool test = false;
         float random = UnityEngine.Random.Range(min, max);
@@ -697,16 +693,16 @@ public class BlockGenerator : MonoBehaviour
         float originRoot = root;
 
         float plus = random - lastX;
-        string origin = blocks[index].name;
+        string blockName = blocks[index].name;
 
         // For types 0 to 5, a leading digit in the block's name adds that many units to the next
         // spawn height. If the name does not start with a digit, 1 is used.
-        if (offset <= 5)
+        if (blockType <= 5)
         {
             int number = 1;
             try
             {
-                number = int.Parse(origin[0] + "");
+                number = int.Parse(blockName[0] + "");
             }
             catch
             {
@@ -768,18 +764,18 @@ public class BlockGenerator : MonoBehaviour
         blocks[index].transform.localPosition = new Vector3(random, originRoot);
 
         lastX = random;
-        lastType = offset;
+        lastType = blockType;
 
         // A gem appears only after a large sideways jump, with the chance given in the table row.
-        if (Mathf.Abs(plus) > 0.7f && UnityEngine.Random.Range(0f, 1f) < offsetRoot)
+        if (Mathf.Abs(plus) > 0.7f && UnityEngine.Random.Range(0f, 1f) < gemChance)
         {
-            GenerateGem(new Vector3(random, originRoot + root1));
+            GenerateGem(new Vector3(random, originRoot + gemOffsetY));
         }
 
 
 
-        offsetRoot = UnityEngine.Random.Range(0f, 1f);
-        if (offsetRoot < 0.7f && Mathf.Abs(random) > 1.5f)
+        gemChance = UnityEngine.Random.Range(0f, 1f);
+        if (gemChance < 0.7f && Mathf.Abs(random) > 1.5f)
         {
             if (random >= 0)
             {

@@ -101,7 +101,7 @@ public class PlayerController : MonoBehaviour
 
     private bool isDarkMode = false;
 
-    private bool follower = false;
+    private bool hasFollower = false;
 
     private int mode;
     private int chapter;
@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour
 
     public void ActiveFollower(BirdFollow birdFollow)
     {
-        follower = true;
+        hasFollower = true;
         birdFollower = birdFollow;
 
         // The last argument is the travel direction, +1 or -1, taken from the sign of velX.
@@ -302,16 +302,16 @@ public class PlayerController : MonoBehaviour
             LightMovement();
         }
 
-        bool check = GameController.Instance.isZoomOut();
+        bool isZoomedOut = GameController.Instance.isZoomOut();
 
         // Wall bouncing is skipped in side-scroll unless the camera is zoomed out. Acceleration is
         // suspended while zoomed out.
-        if (!isSideScroll || check)
+        if (!isSideScroll || isZoomedOut)
         {
             Raycast();
         }
 
-        if (!check)
+        if (!isZoomedOut)
         {
             Accelerating();
         }
@@ -453,7 +453,7 @@ public class PlayerController : MonoBehaviour
     }
 
 
-    private int accelerateSpeed = 0;
+    private int accelerateCountdown = 0;
 
     /// <summary>
     /// Each flap in accelerate mode loads 140, and the counter drops by 2 per frame. It stays above
@@ -462,10 +462,10 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     void Accelerating()
     {
-        if (accelerateSpeed > 0)
+        if (accelerateCountdown > 0)
         {
-            accelerateSpeed -= 2;
-            if (accelerateSpeed > 35)
+            accelerateCountdown -= 2;
+            if (accelerateCountdown > 35)
             {
                 velX += 10;
                 velX = Mathf.Min(velX, 175);
@@ -490,7 +490,7 @@ public class PlayerController : MonoBehaviour
         if (canAcclerate)
         {
             // Each flap restarts the acceleration curve instead of adding to it.
-            accelerateSpeed = 140;
+            accelerateCountdown = 140;
         }
 
         rb.AddForce(to, ForceMode2D.Impulse);
@@ -501,7 +501,7 @@ public class PlayerController : MonoBehaviour
             isFlapping = true;
             StartCoroutine(FlapAnimation());
         }
-        if (follower)
+        if (hasFollower)
         {
             birdFollower.Fly();
         }
@@ -1041,8 +1041,7 @@ public class PlayerController : MonoBehaviour
                         case "Monster":
                             // Hammer and Monster colliders are children, so the whole parent is
                             // hidden.
-                            Transform parent = collision.transform.parent;
-                            parent.gameObject.active = false;
+                            collision.transform.parent.gameObject.active = false;
                             break;
                         default:
                             collision.gameObject.active = false;
@@ -1103,8 +1102,7 @@ public class PlayerController : MonoBehaviour
                     case "Hammer":
                     case "Monster":
                     case "Spike":
-                        Transform parent = collision.transform.parent;
-                        parent.gameObject.active = false;
+                        collision.transform.parent.gameObject.active = false;
                         break;
                     default:
                         collision.gameObject.active = false;
@@ -1234,8 +1232,8 @@ public class PlayerController : MonoBehaviour
         // from 1 to 9, which becomes a 0-based star index (for example "2…" gives 1).
         if (collision.gameObject.CompareTag("Star"))
         {
-            int num = int.Parse(collision.gameObject.name[0].ToString()) - 1;
-            BlockGenerator.Instance.GetStar(chapter, level, num, collision.gameObject);
+            int starIndex = int.Parse(collision.gameObject.name[0].ToString()) - 1;
+            BlockGenerator.Instance.GetStar(chapter, level, starIndex, collision.gameObject);
         }
 
     }
