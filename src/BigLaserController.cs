@@ -37,7 +37,7 @@ public class BigLaserController : MonoBehaviour {
 		SFXPlayer.Instance.PlaySFX(chargeSFX, 1f);
 		ani.SetTrigger("Active");
 		// The shake at 1.8 s, about 2.3 s long, is timed to the "Active" animation; the collider
-		// and particles are presumably toggled by animation events.
+		// and particles are toggled by animation events.
 		Invoke("Shake", 1.8f);
 	}
 

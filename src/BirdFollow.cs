@@ -88,10 +88,10 @@ public class BirdFollow : MonoBehaviour
     }
 
     /// <summary>
-    /// The pos argument is ignored and replaced by the player's position; vel is the facing sign
+    /// The pos argument is ignored and replaced by the player's position; dir is the facing sign
     /// (+1 or -1) and flips both the horizontal speed and the sprite scale.
     /// </summary>
-    public void Active(Vector3 pos, Rigidbody2D rb, Vector3 velocity, int vel)
+    public void Active(Vector3 pos, Rigidbody2D rb, Vector3 velocity, int dir)
     {
         pos = PlayerController.Instance.transform.position;
 
@@ -108,10 +108,10 @@ public class BirdFollow : MonoBehaviour
         this.rb.mass = rb.mass;
         this.rb.gravityScale = rb.gravityScale;
         this.rb.velocity = velocity;
-        // velX keeps its magnitude of 125 and only takes the sign of vel.
-        velX *= vel;
+        // velX keeps its magnitude of 125 and only takes the sign of dir.
+        velX *= dir;
 
-        _transform.localScale = new Vector3(vel * _transform.localScale.x, 1, 1);
+        _transform.localScale = new Vector3(dir * _transform.localScale.x, 1, 1);
         _transform.localEulerAngles = Vector3.zero;
 
         isActivated = true;
@@ -226,8 +226,7 @@ public class BirdFollow : MonoBehaviour
     /// </summary>
     IEnumerator FlapAnimation()
     {
-        int time = 4;
-        for (int i = 0; i < time; i++)
+        for (int i = 0; i < 4; i++)
         {
             if (!isActivated)
             {
@@ -291,7 +290,7 @@ public class BirdFollow : MonoBehaviour
     {
         yield return new WaitForSeconds(delay); 
 
-        Color temp = new Color(1, 1, 1, 1);
+        Color color = new Color(1, 1, 1, 1);
         Vector3 to = _transform.position;
         Vector3 toScale = new Vector3(0.3f, 0.3f, 1f);
 
@@ -303,10 +302,10 @@ public class BirdFollow : MonoBehaviour
 
         // Alpha drops 0.025 per frame, so the fade takes about 40 frames while the bird shrinks
         // and drifts toward the target point.
-        while (temp.a > 0)
+        while (color.a > 0)
         {
-            sr.color = temp;
-            temp.a -= 0.025f;
+            sr.color = color;
+            color.a -= 0.025f;
             _transform.localScale = Vector3.Lerp(_transform.localScale, toScale, 0.02f);
             _transform.position = Vector3.Lerp(_transform.position, to, 0.1f);
             yield return null;

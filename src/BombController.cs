@@ -52,8 +52,7 @@ public class BombController : MonoBehaviour
             return;
         }
 
-        float d = Vector3.Distance(player.position, _transform.position);
-        if (d < 1f)
+        if (Vector3.Distance(player.position, _transform.position) < 1f)
         {
             if(!instantExplode)
             {

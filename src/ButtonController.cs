@@ -238,12 +238,12 @@ public class ButtonController : MonoBehaviour
             {
                 // Unless boxed, the second delta value falls from 5 to 0 by 0.02 a frame, about
                 // 250 frames, with the first value held at spikeSpeed.
-                float f = 5;
+                float delta = 5;
                 CameraFlow.Instance.SetDelta(-5f, 5f);
-                while(f > 0)
+                while(delta > 0)
                 {
-                    f -= 0.02f;
-                    CameraFlow.Instance.SetDelta(spikeSpeed, f);
+                    delta -= 0.02f;
+                    CameraFlow.Instance.SetDelta(spikeSpeed, delta);
                     yield return null;
                 }
                 CameraFlow.Instance.SetDelta(spikeSpeed, 0f);
@@ -537,9 +537,9 @@ public class ButtonController : MonoBehaviour
                 }else if (obj.name.Contains("Block14"))
                 {
                     // A Block14 object whose name also contains "Long" runs the long trap timing.
-                    bool f = false;
-                    if (obj.name.Contains("Long")) f = true;
-                    StartCoroutine(TriggerTrap(obj.transform, f));
+                    bool isLong = false;
+                    if (obj.name.Contains("Long")) isLong = true;
+                    StartCoroutine(TriggerTrap(obj.transform, isLong));
                 }else if (obj.name.Contains("Cannon_Custom"))
                 {
                     obj.GetComponent<SpearShooter>().Shoot();

@@ -174,12 +174,12 @@ public class CameraFlow : MonoBehaviour
 			var pos = _transform.position;
 			var playerPos = _transformPlayer.position;
 
-			float dt = playerPos.x;
-			float pt = pos.x;
+			float playerX = playerPos.x;
+			float cameraX = pos.x;
 			scrollSpeed = defaultScrollSpeed;
 			// While the player is at least 1 unit left of the camera, the camera keeps scrolling
 			// at a fixed speed instead of following back.
-			if (dt <= pt - 1)
+			if (playerX <= cameraX - 1)
 			{
 				_transform.position += new Vector3(scrollSpeed, 0) * Time.smoothDeltaTime;
 			}
@@ -198,15 +198,15 @@ public class CameraFlow : MonoBehaviour
 			}
 			else
 			{
-				Vector3 temp = _transformPlayer.position;
+				Vector3 target = _transformPlayer.position;
 				// Only rises: moves when the player is higher than 2 units below the camera, e.g.
 				// player y 5, camera y 6 gives d = 1, so the camera moves.
-				float d = temp.y - _transform.position.y + 2;
-				temp.x = 0;
-				temp.z = 0;
+				float d = target.y - _transform.position.y + 2;
+				target.x = 0;
+				target.z = 0;
 				if (d > 0)
 				{
-					_transform.position = Vector3.Lerp(_transform.position, temp, speed);
+					_transform.position = Vector3.Lerp(_transform.position, target, speed);
 				}
 			}
 		}
@@ -237,8 +237,7 @@ public class CameraFlow : MonoBehaviour
 		{
 			if(isOff == false)
 			{
-				int s = (int)_transform.localPosition.y;
-				if (s > 30 * step)
+				if ((int)_transform.localPosition.y > 30 * step)
 				{
 					step++;
 				}
@@ -248,13 +247,13 @@ public class CameraFlow : MonoBehaviour
 					_transformSpike.position += new Vector3(0, spikeSpeed);
 				}
 
-				Vector3 temp = Vector3.zero;
+				Vector3 minSpikePos = Vector3.zero;
 				// Spike never trails more than 3.88 plus delta units below the camera, so it stays
 				// close behind a fast climb.
-				temp.y = _transform.position.y - 3.88f - delta;
-				if (_transformSpike.position.y < temp.y)
+				minSpikePos.y = _transform.position.y - 3.88f - delta;
+				if (_transformSpike.position.y < minSpikePos.y)
 				{
-					_transformSpike.position = temp;
+					_transformSpike.position = minSpikePos;
 				}
 			}
 		}

@@ -9,7 +9,7 @@ using UnityEngine;
 public class CannonShooter : MonoBehaviour
 {
     Animator ani;
-    int run = 0;
+    int nextIndex = 0;
     bool didShoot = false;
 
     [SerializeField]
@@ -25,7 +25,7 @@ public class CannonShooter : MonoBehaviour
     [SerializeField]
     AudioClip cannnonSFX;
 
-    int current = -1;
+    int grabbedIndex = -1;
     void Start()
     {
         ani = GetComponent<Animator>();
@@ -73,20 +73,20 @@ public class CannonShooter : MonoBehaviour
         while (true)
         {
             // Skips the sphere the player grabbed, yielding one frame before trying the next.
-            if (run == current)
+            if (nextIndex == grabbedIndex)
             {
-                run++;
+                nextIndex++;
                 // With an empty list the index in the else branch goes out of range.
-                if (run >= spheres.Count)
-                    run = 0;
+                if (nextIndex >= spheres.Count)
+                    nextIndex = 0;
                 yield return null;
             }
             else
             {
-                Rigidbody2D rb = spheres[run];
-                run++;
-                if (run >= spheres.Count)
-                    run = 0;
+                Rigidbody2D rb = spheres[nextIndex];
+                nextIndex++;
+                if (nextIndex >= spheres.Count)
+                    nextIndex = 0;
                 rb.velocity = Vector2.zero;
                 rb.rotation = 0;
                 rb.angularVelocity = 0;
@@ -111,7 +111,7 @@ public class CannonShooter : MonoBehaviour
                 // Remembers the grabbed sphere's index so the loop in Shoot() passes over it.
                 if(spheres[i].Equals(rb))
                 {
-                    current = i;
+                    grabbedIndex = i;
                     break;
                 }
             }

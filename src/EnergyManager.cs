@@ -88,7 +88,7 @@ public class EnergyManager : MonoBehaviour
 		TimeSpan difference = DateTime.Now.Subtract(lastEnergyRefillTime);
 		// Offline refill: e.g. 750 s elapsed gives 2 points and 150 s carried over.
 		int energyRefill = (int)difference.TotalSeconds / timeBetweenRefill;
-		int remind = (int)difference.TotalSeconds - energyRefill * timeBetweenRefill;
+		int remainder = (int)difference.TotalSeconds - energyRefill * timeBetweenRefill;
 		for (int i = 1; i <= energyRefill; i++)
 		{
 			// IncreaseEnergy stops at maxEnergy, so long absences never overfill.
@@ -97,8 +97,7 @@ public class EnergyManager : MonoBehaviour
 
 		// Backdating the refill time by the remainder keeps partial progress, so the next point
 		// arrives in 150 s for the example above.
-		TimeSpan temp = new TimeSpan(0, 0, -remind);
-		SetRefillTime(DateTime.Now.Add(temp));
+		SetRefillTime(DateTime.Now.Add(new TimeSpan(0, 0, -remainder)));
 		if (currentEnergy >= maxEnergy)
 		{
 			isActivated = false;
@@ -153,26 +152,26 @@ public class EnergyManager : MonoBehaviour
 
 	IEnumerator PopUp()
 	{
-		float temp = 0.05f;
+		float step = 0.05f;
 		var energyText = currentMaxEnergyText.transform;
-		var coinText = barText.transform;
+		var energyBar = barText.transform;
 		// Scale bounds match the layout's resting size of 0.5041304; the loop steps past the peak,
 		// then snaps back.
 		while (energyText.localScale.x < 0.7503787f)
 		{
-			energyText.localScale += new Vector3(temp, temp);
-			coinText.localScale += new Vector3(temp, temp);
+			energyText.localScale += new Vector3(step, step);
+			energyBar.localScale += new Vector3(step, step);
 			yield return null;
 		}
 		yield return new WaitForSeconds(0.05f);
 		while (energyText.localScale.x > 0.5041304f)
 		{
-			energyText.localScale -= new Vector3(temp, temp);
-			coinText.localScale -= new Vector3(temp, temp);
+			energyText.localScale -= new Vector3(step, step);
+			energyBar.localScale -= new Vector3(step, step);
 			yield return null;
 		}
 		energyText.localScale = new Vector3(0.5041304f, 0.5041304f);
-		coinText.localScale = Vector3.one;
+		energyBar.localScale = Vector3.one;
 		isClicked = false;
 	}
 	
@@ -341,20 +340,20 @@ public class EnergyManager : MonoBehaviour
 	
     IEnumerator RefillFX()
     {
-        float temp = 0.01f;
-        var energyText = barText.transform;
-        while (energyText.localScale.x < 1.3f)
+        float step = 0.01f;
+        var energyBar = barText.transform;
+        while (energyBar.localScale.x < 1.3f)
         {
-            energyText.localScale += new Vector3(temp, temp);
+            energyBar.localScale += new Vector3(step, step);
             yield return null;
         }
         yield return new WaitForSeconds(0.1f);
-        while (energyText.localScale.x > 1f)
+        while (energyBar.localScale.x > 1f)
         {
-            energyText.localScale -= new Vector3(temp, temp);
+            energyBar.localScale -= new Vector3(step, step);
             yield return null;
         }
-        energyText.localScale = Vector3.one;
+        energyBar.localScale = Vector3.one;
     }
 
     IEnumerator RefillFX(int value)

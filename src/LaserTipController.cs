@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds a serialized reference to a laserController that no shown method reads.
+/// Holds a serialized reference to a laserController that no method reads.
 /// </summary>
 public class LaserTipController : MonoBehaviour
 {

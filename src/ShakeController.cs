@@ -46,11 +46,11 @@ public class ShakeController : MonoBehaviour
             // Power 0.05 gives an offset of up to 5 units from the default position, which the
             // camera takes again when the shake ends.
             Vector2 ShakePos = Random.insideUnitCircle * shakePower * 100 ;
-            Vector3 newPos = cam.position;
-            cam.position = new Vector3(defaultPosX + ShakePos.x, defaultPosY + ShakePos.y, newPos.z);
+            Vector3 camPos = cam.position;
+            cam.position = new Vector3(defaultPosX + ShakePos.x, defaultPosY + ShakePos.y, camPos.z);
 			shakeTimer -= Time.deltaTime;
 			if (shakeTimer < 0)
-				cam.position = new Vector3(defaultPosX, defaultPosY, newPos.z);
+				cam.position = new Vector3(defaultPosX, defaultPosY, camPos.z);
 		}
 	}
     // Update is called once per frame
