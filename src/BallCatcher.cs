@@ -8,8 +8,7 @@ public class BallCatcher : MonoBehaviour {
 	}
 
 	private void OnTriggerExit2D(Collider2D collision) {
-		GameObject obj = collision.gameObject;
-		string s = obj.tag;
+		string s = collision.gameObject.tag;
 		// Tags are expected as "Ball" plus one digit at index 4, such as "Ball2"; that digit picks
 		// the launcher light, and any other tag containing "Ball" throws.
 		if (s.Contains("Ball")) {

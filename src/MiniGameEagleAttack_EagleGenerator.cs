@@ -119,16 +119,16 @@ public class MiniGameEagleAttack_EagleGenerator : MonoBehaviour
         for(int i = 0; i < numbBird+1; i++)
         {
             int r = Random.Range(0, 4);
-            bool temp = false;
+            bool isDuplicate = false;
             for(int j = 0; j < i; j++)
             {
                 if (randList[j] == r)
                 {
-                    temp = true;
+                    isDuplicate = true;
                     break;
                 }
             }
-            if (!temp)
+            if (!isDuplicate)
             {
                 randList.Add(r);
             }

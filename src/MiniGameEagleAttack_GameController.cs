@@ -32,7 +32,7 @@ public class MiniGameEagleAttack_GameController : MonoBehaviour
     private Transform loadingBG;
     private bool click;
     private float currentVolume;
-    private bool canPause;
+    private bool isPaused;
     /// <summary>
     /// Static, so the count is kept across scene reloads; an interstitial is shown on every fifth
     /// Home or Retry unless the "Ads" pref is set.
@@ -57,8 +57,7 @@ public class MiniGameEagleAttack_GameController : MonoBehaviour
         loadingBG.GetComponent<Image>().CrossFadeAlpha(0, time, true);
         for (int i = 0, l = loadingBG.childCount; i < l; i++)
         {
-            Image buttonImage = loadingBG.GetChild(i).GetComponent<Image>();
-            buttonImage.CrossFadeAlpha(0, time, true);
+            loadingBG.GetChild(i).GetComponent<Image>().CrossFadeAlpha(0, time, true);
         }
     }
     private void FadeInBlack(float time)
@@ -66,8 +65,7 @@ public class MiniGameEagleAttack_GameController : MonoBehaviour
         loadingBG.GetComponent<Image>().CrossFadeAlpha(1f, time, true);
         for (int i = 0, l = loadingBG.childCount; i < l; i++)
         {
-            Image buttonImage = loadingBG.GetChild(i).GetComponent<Image>();
-            buttonImage.CrossFadeAlpha(1f, time, true);
+            loadingBG.GetChild(i).GetComponent<Image>().CrossFadeAlpha(1f, time, true);
         }
     }
 
@@ -255,7 +253,7 @@ public class MiniGameEagleAttack_GameController : MonoBehaviour
             return;
         }
 
-        // The ad placement is expected to call OnContinue when the reward is granted.
+        // Support calls OnContinue when the reward is granted.
         Support.Instance.ShowRewardedAd("CONTINUE_MINIGAME_THEDEFENDER");
     }
     public void OnContinue()
@@ -282,13 +280,13 @@ public class MiniGameEagleAttack_GameController : MonoBehaviour
         pauseUI.gameObject.SetActive(true);
         Time.timeScale = 0;
 
-        canPause = true;
+        isPaused = true;
     }
     public void UnpauseClick()
     {
-        // canPause makes unpause do nothing unless a pause happened first.
-        if (!canPause) return;
-        canPause = false;
+        // isPaused makes unpause do nothing unless a pause happened first.
+        if (!isPaused) return;
+        isPaused = false;
 
         bgMusic.volume = currentVolume;
         Time.timeScale = 1;

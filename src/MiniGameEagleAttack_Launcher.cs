@@ -30,7 +30,7 @@ public class MiniGameEagleAttack_Launcher : MonoBehaviour
     private int ballIndex;
     private float timer = 0.2f;
     private bool canShoot;
-    private bool knockBackBool;
+    private bool isKnockingBack;
     private Camera cam;
     private void Start()
     {
@@ -116,16 +116,16 @@ public class MiniGameEagleAttack_Launcher : MonoBehaviour
         int t = currentType * 2;
 
         int ti = t + 2;
-        bool temp = false;
+        bool fired = false;
         for (int i = t; i < ti; i++)
         {
             if (ballList[i].Active(magnitude, direction))
             {
-                temp = true;
+                fired = true;
                 break;
             }
         }
-        if (!temp)
+        if (!fired)
         {
             SFXPlayer.Instance.PlaySFX(noBallSFX, 1);
             // Both balls are in flight, so the light goes dark instead of firing.
@@ -172,8 +172,8 @@ public class MiniGameEagleAttack_Launcher : MonoBehaviour
         
         // Overlapping knock-backs are skipped, so the saved rest position stays the one from
         // before the first shot.
-        if (knockBackBool) yield break;
-        knockBackBool = true;
+        if (isKnockingBack) yield break;
+        isKnockingBack = true;
         float timer = 0.05f;
         Vector3 def = launcherTransforms.localPosition;
         while (timer > 0)
@@ -190,7 +190,7 @@ public class MiniGameEagleAttack_Launcher : MonoBehaviour
             yield return null;
         }
         launcherTransforms.localPosition = def;
-        knockBackBool = false;
+        isKnockingBack = false;
     }
     private void Update()
     {

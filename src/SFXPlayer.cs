@@ -67,11 +67,11 @@ public class SFXPlayer : MonoBehaviour {
 	{
 		// Fades by 0.05 per frame. From volume 1 that takes 20 frames, then volume goes back to 1
 		// for the next track.
-		float a = audio.volume;
-		while (a > 0)
+		float volume = audio.volume;
+		while (volume > 0)
 		{
-			a -= 0.05f;
-			audio.volume = a;
+			volume -= 0.05f;
+			audio.volume = volume;
 			yield return null;
 		}
 		audio.Stop ();
