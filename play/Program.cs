@@ -34,7 +34,7 @@ static class Program
 
 /// <summary>
 /// The command interpreter play/ and tests share. Start(prefsFile, scene) registers the scenes, loads the prefs file
-/// (if any) and the first scene; Run(line) runs one command (the table of DESIGN.md) and returns its answer
+/// (if any) and the first scene; Run(line) runs one command (the command table in README.md) and returns its answer
 /// ("" for none). Debug.Log lines and scene changes are printed as frames run.
 /// TYPE in send/contact may be written TYPE@OBJECTNAME to pick one of several.
 /// </summary>

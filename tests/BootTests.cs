@@ -1,10 +1,10 @@
-// J1 Boot and J2 Scene change.
+// Boot and scene change.
 using UnityEngine;
 using Xunit;
 
 public class BootTests : TestKit
 {
-	// J1: after its wait the Loader routes by Tutorial (0 Intro, 1 Game, other Menu); Sound 0 pauses audio.
+	// After its wait the Loader routes by Tutorial (0 Intro, 1 Game, other Menu); Sound 0 pauses audio.
 	[Theory]
 	[InlineData(0, 1, "Intro")]
 	[InlineData(1, 0, "Game")]
@@ -19,7 +19,7 @@ public class BootTests : TestKit
 		NoErrors();
 	}
 
-	// J2: Loading.Load, GameController.LoadScene and a mini-game's LoadScene fade, then load; the new scene's scripts start.
+	// Loading.Load, GameController.LoadScene and a mini-game's LoadScene fade, then load; the new scene's scripts start.
 	[Fact]
 	public void LoadersChangeScenes()
 	{

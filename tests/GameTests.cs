@@ -1,4 +1,4 @@
-// J5-J12 the Game scene: story play, results and rewards, pause and tutorial, chapter and level pieces, endless play.
+// The Game scene: story play, results and rewards, pause and tutorial, chapter and level pieces, endless play.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -46,7 +46,7 @@ public class GameTests : TestKit
 
 	static GameObject Result => GameController.Instance.resultUI.gameObject;
 
-	// J5: gems saved on pickup, three stars, the cage's bird and the key win: stars saved, next level unlocked,
+	// Gems saved on pickup, three stars, the cage's bird and the key win: stars saved, next level unlocked,
 	// +4 first-win energy, the rescued bird unlocked.
 	[Fact]
 	public void WinLevel()
@@ -68,7 +68,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J6: a spike kills (loss result, RetryTime +1); Retry costs 1 energy and replays; with none it does nothing but
+	// A spike kills (loss result, RetryTime +1); Retry costs 1 energy and replays; with none it does nothing but
 	// offer energy; the ad retry gives +4 and replays; Home goes to the Menu.
 	[Fact]
 	public void LoseRetryHome()
@@ -102,7 +102,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J7: Continue after death costs 100 gems and revives the bird, once a round; a second time, or short of gems, a message.
+	// Continue after death costs 100 gems and revives the bird, once a round; a second time, or short of gems, a message.
 	[Fact]
 	public void ContinueForGems()
 	{
@@ -127,7 +127,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J8: the 3-star reward ad pays its value once; the rate panel (level 6): back without its button nothing, store
+	// The 3-star reward ad pays its value once; the rate panel (level 6): back without its button nothing, store
 	// link, back within 6 s a message, later 50 gems and 2 energy; share.
 	[Fact]
 	public void ResultRewards()
@@ -163,7 +163,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J9: escape pauses ("PAUSED", time frozen), Unpause resumes; a pause message closed at once leaves time running;
+	// Escape pauses ("PAUSED", time frozen), Unpause resumes; a pause message closed at once leaves time running;
 	// the first-level hints Tut1-Tut3 freeze time until continued.
 	[Fact]
 	public void PauseAndTutorial()
@@ -197,7 +197,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J10: winning level 16 with the star requirement met opens chapter 2 and Home plays its intro.
+	// Winning level 16 with the star requirement met opens chapter 2 and Home plays its intro.
 	[Fact]
 	public void ChapterProgression()
 	{
@@ -211,7 +211,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J11: chapter 2 rain and lights, chapter 3 zoom and cage explosion, chapter 4 side scroll and the outside background.
+	// Chapter 2 rain and lights, chapter 3 zoom and cage explosion, chapter 4 side scroll and the outside background.
 	[Theory]
 	[InlineData(2, 1, "rain True lights True size 5 spikes True side False outside False")]
 	[InlineData(3, 8, "rain False lights False size 8 spikes False side False outside False")]
@@ -236,7 +236,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J11: the level pieces at chapter 1 level 2: door, big laser, spears, laser, flamethrower, cannon, bomb, shield, booster.
+	// The level pieces at chapter 1 level 2: door, big laser, spears, laser, flamethrower, cannon, bomb, shield, booster.
 	[Fact]
 	public void LevelPieces()
 	{
@@ -269,7 +269,7 @@ public class GameTests : TestKit
 		NoErrors();
 	}
 
-	// J12: in endless play wall bounces score and blocks are made (Inferno), or spike walls (Caged, on both sides from the
+	// In endless play wall bounces score and blocks are made (Inferno), or spike walls (Caged, on both sides from the
 	// start); a spike ends the round with score and best shown and the best saved.
 	[Theory]
 	[InlineData(0, "BlockGenerator")]

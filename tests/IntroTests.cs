@@ -1,10 +1,10 @@
-// J3 Prologue and J4 chapter intros by flag.
+// Prologue and chapter intros by flag.
 using UnityEngine;
 using Xunit;
 
 public class IntroTests : TestKit
 {
-	// J3: start, lines advanced by NextLine, the eagle attack, the cage bounce (taps), then Game 1-1 with Tutorial 1;
+	// Start, lines advanced by NextLine, the eagle attack, the cage bounce (taps), then Game 1-1 with Tutorial 1;
 	// or Skip, which marks SKIPINTRO and goes the same way.
 	[Theory]
 	[InlineData(false)]
@@ -28,7 +28,7 @@ public class IntroTests : TestKit
 		NoErrors();
 	}
 
-	// J4: each intro flag plays its intro, clears the flag and goes to its level or to the Menu.
+	// Each intro flag plays its intro, clears the flag and goes to its level or to the Menu.
 	[Theory]
 	[InlineData("IntroChapter2 IsEnoughStar", "Game", 2, 1, null)]
 	[InlineData("IntroChapter2", "Menu", 1, 16, null)]

@@ -1,4 +1,4 @@
-// J13-J25 the Menu, and the rules they rest on: energy, level parsing, star counting, the rate reward.
+// The Menu, and the rules they rest on: energy, level parsing, star counting, the rate reward.
 using System;
 using System.Linq;
 using System.Net;
@@ -52,7 +52,7 @@ public class MenuTests : TestKit
 		}
 	}
 
-	// J13: boards, greeting, notifier and the mini-game reward; online: sign-in, update popup, one offer; offline: the message.
+	// Boards, greeting, notifier and the mini-game reward; online: sign-in, update popup, one offer; offline: the message.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -95,7 +95,7 @@ public class MenuTests : TestKit
 		Assert.Contains(EngineHost.Output, l => l.Contains("FormatException"));
 	}
 
-	// J14: the level popup's Play spends 1 energy and loads the Game at that level, also after a locked endless Play.
+	// The level popup's Play spends 1 energy and loads the Game at that level, also after a locked endless Play.
 	[Fact]
 	public void StoryLevelStarts()
 	{
@@ -113,7 +113,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J15: chapter 3 short of purchase shows its panel (billing unpaid keeps it locked); chapter 4 short of stars the gate.
+	// Chapter 3 short of purchase shows its panel (billing unpaid keeps it locked); chapter 4 short of stars the gate.
 	[Fact]
 	public void LockedChapters()
 	{
@@ -137,7 +137,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J16: Next over the strip keeps unlocked modes only; Play spends 1 energy and loads the Game in the kept mode.
+	// Next over the strip keeps unlocked modes only; Play spends 1 energy and loads the Game in the kept mode.
 	[Fact]
 	public void EndlessModes()
 	{
@@ -167,7 +167,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J17: a swipe and ChangeToMode move between pages, wrapping from the first to the last, with the page's bird and colour.
+	// A swipe and ChangeToMode move between pages, wrapping from the first to the last, with the page's bird and colour.
 	[Fact]
 	public void PageCarousel()
 	{
@@ -188,7 +188,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J18: upgrading the storage with gems: +1 max, price +15.
+	// Upgrading the storage with gems: +1 max, price +15.
 	[Fact]
 	public void EnergyUpgrade()
 	{
@@ -203,7 +203,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J19: the store's board shows the gems; restore answers and grants nothing.
+	// The store's board shows the gems; restore answers and grants nothing.
 	[Fact]
 	public void Store()
 	{
@@ -216,7 +216,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J20: a rescued bird bought with gems and chosen, the page slides again after closing mid-slide; not rescued or short
+	// A rescued bird bought with gems and chosen, the page slides again after closing mid-slide; not rescued or short
 	// of gems gives a message.
 	[Fact]
 	public void Birds()
@@ -242,7 +242,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J21: today's claim on day 3 of the streak pays 150 gems and a spin coin, and the countdown starts.
+	// Today's claim on day 3 of the streak pays 150 gems and a spin coin, and the countdown starts.
 	[Fact]
 	public void DailyReward()
 	{
@@ -271,7 +271,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J22: a spin spends the spin coin, ignores escape while turning, pays its slot's prize and closes; no coin, a message.
+	// A spin spends the spin coin, ignores escape while turning, pays its slot's prize and closes; no coin, a message.
 	[Fact]
 	public void SpinWheel()
 	{
@@ -292,7 +292,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J23: the tutorial's steps, the wheel step that goes on by itself once the wheel closes, then MenuTutorial=1.
+	// The tutorial's steps, the wheel step that goes on by itself once the wheel closes, then MenuTutorial=1.
 	[Fact]
 	public void MenuTutorialRuns()
 	{
@@ -310,7 +310,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J24: sound toggles the pref and the audio; reset wipes every pref and goes back to the Loader (and so the prologue).
+	// Sound toggles the pref and the audio; reset wipes every pref and goes back to the Loader (and so the prologue).
 	[Fact]
 	public void SettingsSoundAndReset()
 	{
@@ -328,7 +328,7 @@ public class MenuTests : TestKit
 		NoErrors();
 	}
 
-	// J25: escape offers to quit; leaderboard, log-in, share, update popup buttons, open URL and the eagle cameo.
+	// Escape offers to quit; leaderboard, log-in, share, update popup buttons, open URL and the eagle cameo.
 	[Fact]
 	public void OtherButtons()
 	{

@@ -1,4 +1,4 @@
-// J26 The Defender and J27 Flappy Dunk, played from the Menu.
+// The Defender and Flappy Dunk, played from the Menu.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -27,7 +27,7 @@ public class MiniGameTests : TestKit
 		EngineHost.Run(1);
 	}
 
-	// J26: a hit scores and saves the best; the hit and the catcher return the fired ball to the pool; an eagle through
+	// A hit scores and saves the best; the hit and the catcher return the fired ball to the pool; an eagle through
 	// shows the result; continue clears the eagles and the round goes on; the claim adds 2 energy, kept through retry
 	// and paid out by the Menu after home.
 	[Fact]
@@ -68,7 +68,7 @@ public class MiniGameTests : TestKit
 		NoErrors();
 	}
 
-	// Issue 5: while every eagle is shot down the round goes on; the first eagle let through ends it. Clearing a small
+	// While every eagle is shot down the round goes on; the first eagle let through ends it. Clearing a small
 	// group collects nothing; clearing the full group of four (the 26th spawn) collects the reward to claim.
 	[Fact]
 	public void EagleGettingThroughEndsTheRound()
@@ -110,7 +110,7 @@ public class MiniGameTests : TestKit
 		return null;
 	}
 
-	// J26: once the barrel aims low, a drag above its tip leaves the aim alone: the ball flies where the barrel
+	// Once the barrel aims low, a drag above its tip leaves the aim alone: the ball flies where the barrel
 	// points, not back across the screen.
 	[Fact]
 	public void BallFliesWhereTheBarrelAims()
@@ -126,7 +126,7 @@ public class MiniGameTests : TestKit
 		Assert.InRange(Vector3.Angle(barrel, Object.FindObjectOfType<MiniGameEagleAttack_Ball>().GetComponent<Rigidbody2D>().velocity), 0, 2);
 	}
 
-	// J26: a spawn chance above 0.85 sends a second group half a second later, mirrored across the middle.
+	// A spawn chance above 0.85 sends a second group half a second later, mirrored across the middle.
 	[Fact]
 	public void HighChanceSpawnsAMirroredGroup()
 	{
@@ -151,7 +151,7 @@ public class MiniGameTests : TestKit
 		protected override double Sample() => next.Count > 0 ? next.Dequeue() : base.Sample();
 	}
 
-	// J27: the first tap starts, taps flap, a passed gap scores and saves the best; a heart then a spike ends the
+	// The first tap starts, taps flap, a passed gap scores and saves the best; a heart then a spike ends the
 	// round with the reward to claim; continue revives the bird (it scores again); claim +2; retry, home.
 	[Fact]
 	public void FlappyDunkScoresEndsContinuesAndClaims()

@@ -1,4 +1,4 @@
-// J28 Ads, J29 Analytics, and purchase routing with the billing stand-in set to pay by the test.
+// Ads, analytics and purchase routing with the billing stand-in set to pay by the test.
 using System.Linq;
 using Facebook.Unity;
 using GoogleMobileAds.Api;
@@ -22,7 +22,7 @@ public class ServicesTests : TestKit
 		EngineHost.Frame();
 	}
 
-	// J28: the banner is made and shown unless Ads is 1.
+	// The banner is made and shown unless Ads is 1.
 	[Theory]
 	[InlineData(0)]
 	[InlineData(1)]
@@ -33,7 +33,7 @@ public class ServicesTests : TestKit
 		Assert.Equal(ads == 0, BannerView.Last != before && BannerView.Last.IsShown);
 	}
 
-	// J28: an interstitial shows each time the rounds (retries) pass InterstitialAdCount of the phase (a new one after the first).
+	// An interstitial shows each time the rounds (retries) pass InterstitialAdCount of the phase (a new one after the first).
 	[Fact]
 	public void InterstitialAfterRounds()
 	{
@@ -50,7 +50,7 @@ public class ServicesTests : TestKit
 		NoErrors();
 	}
 
-	// J28: a finished rewarded ad pays the handler of the placement that asked for it ("KEY=N" a pref, "-TEXT" gone from the screen).
+	// A finished rewarded ad pays the handler of the placement that asked for it ("KEY=N" a pref, "-TEXT" gone from the screen).
 	[Theory]
 	[InlineData("Game", -1, "", "GameController RetryAdClick", "CurrentEnergy=4")]
 	[InlineData("Game", -1, "", "GameController GetRewardClick 25", "Coin=25")]
@@ -72,7 +72,7 @@ public class ServicesTests : TestKit
 		NoErrors();
 	}
 
-	// J28: no ad ready gives the Wifi message; a failed or skipped ad pays nothing and the buttons work again.
+	// No ad ready gives the Wifi message; a failed or skipped ad pays nothing and the buttons work again.
 	[Theory]
 	[InlineData(false, ShowResult.Finished)]
 	[InlineData(true, ShowResult.Failed)]
@@ -91,7 +91,7 @@ public class ServicesTests : TestKit
 		NoErrors();
 	}
 
-	// J29: the game's own start logs its event, and each FBManager.Log... sends one app event with its arguments.
+	// The game's own start logs its event, and each FBManager.Log... sends one app event with its arguments.
 	[Fact]
 	public void AnalyticsReachAppEvents()
 	{
